@@ -209,7 +209,7 @@ namespace DAL
         {
             base.Run(dbHelper, param);
             int returnValue = 0;
-            IHashObjectList outputData = dbHelper.ProcedureSelectAndReturnValue(this.Name, ref returnValue);
+            IHashObjectList outputData = dbHelper.ProcedureSelectAndReturnValue(this.Name, out returnValue);
             IHashObject retunrObj = new HashObject();
             retunrObj[Str_ReturnValue] = returnValue;
             retunrObj["outPutData"] = outputData;
@@ -237,7 +237,7 @@ namespace DAL
             this.Add("@defdiscount", "defdiscount", null);
             // This overload takes an extra true flag before the default, unlike every other
             // parameter here.
-            base.Add("@Total", "total", true, null);
+            base.Add("@Total", "total", true, (object)null);
             this.Add("@arrivalDate", "arrivaldate", string.Empty);
             this.Add("@Summary", "summary", null);
             this.Add("@Comment", "comment", null);
@@ -302,7 +302,7 @@ namespace DAL
         {
             base.Run(dbHelper, param);
             int returnValue = 0;
-            IHashObjectList outputData = dbHelper.ProcedureSelectAndReturnValue(this.Name, ref returnValue);
+            IHashObjectList outputData = dbHelper.ProcedureSelectAndReturnValue(this.Name, out returnValue);
             IHashObject retunrObj = new HashObject();
             retunrObj[Str_ReturnValue] = returnValue;
             retunrObj["outPutData"] = outputData;

@@ -1,14 +1,10 @@
-using Carpa.Common;
 using Carpa.Web;
 using Carpa.Web.Ajax;
 using Carpa.Web.Script;
 using DAL.Manage;
 using DAL.Pay;
-using DLL.Dog;
-using MobHelper;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using WxPayAPI;
 
 
 

@@ -4,10 +4,8 @@ using System.Data;
 using Carpa.Web.Script;
 using System.Collections.Generic;
 using DAL.Utils;
-using Carpa.Utils;
 using System.Text;
 using System.Text.RegularExpressions;
-using Carpa.Web.Service;
 
 namespace DAL.Bill
 {

@@ -4,9 +4,7 @@ using System.Linq;
 using DAL.Utils;
 using DLL.Utils;
 using Carpa.Web.Script;
-using Carpa.Web.Script.Serialization;
 using DAL.Bill;
-using DAL.Msg;
 
 namespace DLL.Bill
 {

@@ -1,8 +1,5 @@
 using System;
 using System.Data;
-using DAL.Users;
-using LitJSON;
-using Carpa.Security;
 using Carpa.Web.Script;
 using System.Web.Script.Serialization;
 using DAL.Bill;

@@ -2,7 +2,6 @@ using System;
 using Carpa.Web.Script;
 using System.Data;
 using Carpa.Web.Ajax;
-using Carpa;
 
 namespace DLL.StockCheck
 {

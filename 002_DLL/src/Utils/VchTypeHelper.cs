@@ -1,7 +1,4 @@
 using DAL;
-using Carpa;
-using Carpa.Data;
-using Carpa.Data.Model;
 using System.Data.SqlClient;
 
 using System.Net.Mail;

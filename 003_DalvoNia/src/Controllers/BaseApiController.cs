@@ -4,7 +4,6 @@ using System.Web.Http;
 using DalvoNia.Filters;
 using DLL.Utils;
 using Carpa.Web.Script;
-using DLL.DbHelper;
 using DLL.Manage;
 
 namespace DalvoNia.Controllers

@@ -5,7 +5,6 @@ using System.Web.Http;
 using DLL.Bill;
 using System.Data;
 using DLL.BasicInfo;
-using DLL.DBUtils;
 using DalvoNia.Utils;
 using DataTable = System.Data.DataTable;
 using HttpGetAttribute = System.Web.Http.HttpGetAttribute;

@@ -18,7 +18,6 @@ using DataTable = System.Data.DataTable;
 using HttpPostAttribute = System.Web.Http.HttpPostAttribute;
 using HttpGetAttribute = System.Web.Http.HttpGetAttribute;
 using DLL.Utils;
-using Carpa.Data;
 using System.Security.Cryptography;
 
 namespace DalvoNia.Controllers

@@ -13,7 +13,6 @@ using Carpa.Web.Script;
 using System.Web.Http.Controllers;
 using System.Web.UI.WebControls;
 using System.Web.Http.Filters;
-using DLL.Views;
 
 namespace DalvoNia.Filters
 {

@@ -1,4 +1,3 @@
-using DLL.DbHelper;
 using DLL.Manage;
 using System;
 using System.Linq;
