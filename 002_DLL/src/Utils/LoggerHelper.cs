@@ -1,6 +1,8 @@
 using System;
 using log4net;
 
+[assembly: log4net.Config.XmlConfigurator(Watch = false)]
+
 namespace DLL.Utils
 {
     /// <summary>

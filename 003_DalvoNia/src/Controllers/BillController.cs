@@ -358,7 +358,7 @@ namespace DalvoNia.Controllers
             decimal money = default(decimal);
             // The paid amount is the sum of every payment line; a line with a null money value
             // throws here, before any save.
-            request.Atypes.ForEach(it => money += Convert.ToDecimal(it.money.Value));
+            request.Atypes.ForEach(it => money += Convert.ToDecimal(((dynamic)it).money.Value));
 
             _params.Add("money",money);
             _params.Add("atypeList", request.Atypes);
@@ -376,7 +376,7 @@ namespace DalvoNia.Controllers
                 var isPaySalaary = 1;
                  var  dpendtotal =  _params["dpendtotal"].ToString();
                  BillDLL.SaveToBakGathering(dbname, "", 0,
-                    nGatheringVchCode, "0", 0, ref OutputNO, 0, isPaySalaary, "0");
+                    nGatheringVchCode, "0", 0, out OutputNO, 0, isPaySalaary, "0");
                 if (OutputNO < 0)
                 {
                     throw new Exception("数据保存失败请稍后");
@@ -387,7 +387,7 @@ namespace DalvoNia.Controllers
                 {
                     BillDLL.SaveToBakGathering(dbname, _params["fbtypeid"].ToString(),
                      vchcode, nGatheringVchCode, _params["money"].ToString(),
-                        paytype, ref OutputNO, outlays, isPaySalaary, dpendtotal);
+                        paytype, out OutputNO, outlays, isPaySalaary, dpendtotal);
                 }
             }
 

@@ -24,7 +24,7 @@ namespace DalvoNia.Controllers
         [HttpGet]
         public HttpResponseMessage CheckWxpay(int oldvchcode, int vchType)
         {
-            return ResultToJson.toJson(WxPayDLL.CheckWxpay(CurrentDB, oldvchcode, vchType), true);
+            return ResultToJson.toJson(DLL.Manage.PayDLL.CheckWxpay(CurrentDB, oldvchcode, vchType), true);
         }
 
         [HttpGet]

@@ -13,6 +13,7 @@ using Carpa.Web.Script;
 using System.Web.Http.Controllers;
 using System.Web.UI.WebControls;
 using System.Web.Http.Filters;
+using DalvoNia.Enum;
 
 namespace DalvoNia.Filters
 {
