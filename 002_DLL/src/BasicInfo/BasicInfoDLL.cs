@@ -301,7 +301,7 @@ namespace DLL.BasicInfo
             {
                 // serverUpdateTag is filled by the DAL and returned as updatetag so the client can
                 // pass it back on its next download.
-                dt = dal.GetBasicData(dbName, cMOde, nUpdateTag, etypeid, ref serverUpdateTag);
+                dt = dal.GetBasicData(dbName, cMOde, nUpdateTag, etypeid, out serverUpdateTag);
                 //返回报表用data.table.defaultview；
                 DataView view = dt.DefaultView;
                 // Column names are built from the category, e.g. "p" gives ptypeid and phaveright.

@@ -281,11 +281,11 @@ namespace DLL.Bill
             {
                 pzz_createbalproc = "z_createApplyDly";
             }
-            else if (BillIndex.VchType == (int)VchType.ITEMSALEORDER_VCHTYPE)
+            else if (BillIndex.VchType == (int)VchType.VCHITEMSALEORDER_VCHTYPE)
             {
                 pzz_createbalproc = "Z_createItemSaleOrderDly";
             }
-            else if (BillIndex.VchType == (int)VchType.ITEM_SALE_VCHTYPE || BillIndex.VchType == (int)VchType.WASTEEXPLODE_BILL_VCHTYPE)
+            else if (BillIndex.VchType == (int)VchType.VCHITEMSALE_VCHTYPE || BillIndex.VchType == (int)VchType.WASTEEXPLODE_BILL_VCHTYPE)
             {
                 pzz_createbalproc = "Z_createItemSaleDly";
             }

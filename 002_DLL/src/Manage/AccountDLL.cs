@@ -28,7 +28,7 @@ namespace DLL.Manage
                 bool isFail = false;
                 // The DAL sets isFail when no backend dog number is available; that case gets its
                 // own code so the client can prompt for one.
-                dt = dal.GetZt(dogNo, out isFail);
+                dt = dal.GetZt(dogNo, ref isFail);
                 if (isFail)
                 {
                     ret[Numeric.ERROR_CODE] = Numeric.ERROR_BIND_DOG_NO;

@@ -97,7 +97,15 @@ namespace DLL.Utils
         /// Last of the business-rule codes. Continue from 10011 for a new one so no existing value
         /// is reused.
         /// </summary>
-        AceeptOver = 10010 //受理超限
+        AceeptOver = 10010, //受理超限
+        /// <summary>
+        /// 开始时间大于结束时间
+        /// </summary>
+        时间大于当前时间 = 10011,
+        /// <summary>
+        /// 时间格式错误
+        /// </summary>
+        时间转换失败 = 10012
     }
     #endregion
 
@@ -544,6 +552,14 @@ namespace DLL.Utils
         /// described as a customer BOM. Code that handles one is not matched by the other.
         /// </summary>
         VCHBOMCustomer_VCHTYPE=920, //客户BOM 20180313
+
+        /// <summary>
+        /// 以下四种只在过账检查中用到，代码中无处给出其编号；取负数，不与任何真实单据类型相同
+        /// </summary>
+        B_APPLYGOODS_VCHTYPE = -101, //申购
+        WASTEEXPLODE_BILL_VCHTYPE = -102,
+        PYDJ_VCHTYPE = -103,
+        SUPPLIER_INITIALBILL_VCHTYPE = -104,
 
     }
     #endregion

@@ -172,7 +172,7 @@ namespace DalvoNia.Filters
                         if (!AccountDLL.CheckOutDate(model.DbName))
                         {
                             value = new HashObject();
-                            value["errorcode"] = ErrorCode.OutDate;
+                            value["errorcode"] = ErrorCode.SoftOutDate;
                             value["errormsg"] = "您使用的软件已经过期，请更换正版软件！";
                             actionContext.Response = ResultToJson.toJson(value, true);
                             base.OnActionExecuting(actionContext);
