@@ -1,6 +1,8 @@
 #!/bin/bash
 # Starts or stops the web app (003_DalvoNia) on http://127.0.0.1:${PORT:-8090}:
-# Debian's mono-fastcgi-server4 serves the app, nginx-light passes HTTP to it.
+# Debian's mod-mono-server4 serves the app, Apache (apache2 with mod_mono) passes HTTP to it.
+# (mono-fastcgi-server4 turns the client's "public_test" header into "Public-Test", which the
+# security filter does not find; mod_mono keeps header names as sent.)
 #   bash host.sh start   builds the app, starts both, waits until it answers
 #   bash host.sh stop    stops both by their process ids
 set -e
@@ -8,50 +10,46 @@ cd "$(dirname "$0")"
 ROOT=$(pwd)
 RUN=$ROOT/run
 PORT=${PORT:-8090}
-FCGI_PORT=${FCGI_PORT:-9090}
+MONO_PORT=${MONO_PORT:-9090}
 
 stop() {
-    for name in nginx fastcgi; do
-        if [ -f "$RUN/$name.pid" ]; then
-            kill "$(cat "$RUN/$name.pid")" 2>/dev/null || true
-            rm -f "$RUN/$name.pid"
-        fi
-    done
+    if [ -f "$RUN/apache.pid" ]; then
+        kill "$(cat "$RUN/apache.pid")" 2>/dev/null || true
+        rm -f "$RUN/apache.pid"
+    fi
+    if [ -f "$RUN/mono.pid" ]; then
+        kill "$(cat "$RUN/mono.pid")" 2>/dev/null || true
+        rm -f "$RUN/mono.pid"
+    fi
 }
 
 start() {
     stop
     dotnet build 003_DalvoNia/DalvoNia.csproj -nologo -v q
     mkdir -p "$RUN" 003_DalvoNia/App_Data
-    cat > "$RUN/nginx.conf" <<CONF
-worker_processes 1;
-pid $RUN/nginx.pid;
-error_log $RUN/nginx-error.log;
-events { worker_connections 64; }
-http {
-    access_log off;
-    client_body_temp_path $RUN/body;
-    fastcgi_temp_path $RUN/fastcgi;
-    proxy_temp_path $RUN/proxy;
-    uwsgi_temp_path $RUN/uwsgi;
-    scgi_temp_path $RUN/scgi;
-    underscores_in_headers on;
-    server {
-        listen 127.0.0.1:$PORT;
-        root $ROOT/003_DalvoNia;
-        location / {
-            include /etc/nginx/fastcgi_params;
-            fastcgi_param PATH_INFO "";
-            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
-            fastcgi_pass 127.0.0.1:$FCGI_PORT;
-        }
-    }
-}
+    cat > "$RUN/apache.conf" <<CONF
+ServerRoot /etc/apache2
+ServerName localhost
+PidFile $RUN/apache.pid
+ErrorLog $RUN/apache-error.log
+Listen 127.0.0.1:$PORT
+LoadModule mpm_prefork_module /usr/lib/apache2/modules/mod_mpm_prefork.so
+LoadModule authz_core_module /usr/lib/apache2/modules/mod_authz_core.so
+LoadModule mono_module /usr/lib/apache2/modules/mod_mono.so
+User www-data
+Group www-data
+DocumentRoot /tmp
+MonoRunXSP False
+MonoListenPort default $MONO_PORT
+<Location />
+    Require all granted
+    SetHandler mono
+</Location>
 CONF
-    MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$ROOT/003_DalvoNia" /socket=tcp:127.0.0.1:$FCGI_PORT \
-        > "$RUN/fastcgi.log" 2>&1 &
-    echo $! > "$RUN/fastcgi.pid"
-    nginx -c "$RUN/nginx.conf"
+    MONO_IOMAP=all nohup mod-mono-server4 --address 127.0.0.1 --port $MONO_PORT \
+        --applications "/:$ROOT/003_DalvoNia" --nonstop > "$RUN/mono.log" 2>&1 &
+    echo $! > "$RUN/mono.pid"
+    apache2 -f "$RUN/apache.conf" -k start
     for i in $(seq 1 60); do
         if curl -sf "http://127.0.0.1:$PORT/api/Account/GetVer" > /dev/null; then
             echo "listening on http://127.0.0.1:$PORT"
@@ -59,7 +57,7 @@ CONF
         fi
         sleep 1
     done
-    echo "the app did not answer; see $RUN/fastcgi.log" >&2
+    echo "the app did not answer; see $RUN/mono.log" >&2
     return 1
 }
 
