@@ -10,7 +10,7 @@ cd "$(dirname "$0")"
 ROOT=$(pwd)
 RUN=$ROOT/run
 PORT=${PORT:-8090}
-MONO_PORT=${MONO_PORT:-9090}
+MONO_PORT=$((PORT + 1000))
 
 stop() {
     if [ -f "$RUN/apache.pid" ]; then

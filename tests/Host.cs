@@ -19,7 +19,7 @@ namespace DalvoNia.Tests
     public class Host : IDisposable
     {
         public static readonly string Root = FindRoot();
-        private const string Base = "http://127.0.0.1:8090/api/";
+        private static readonly string Base = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("PORT") ?? "8090") + "/api/";
         private readonly HttpClient http = new HttpClient();
         private readonly bool started;
         private string token;
