@@ -61,13 +61,18 @@ namespace DAL.Utils
         }
 
         /// <summary>
-        /// 执行存储过程，返回各输出参数的值（以参数名为键）
+        /// 执行存储过程，返回各输出参数的值（以不带@的参数名为键）
         /// </summary>
         public Dictionary<string, object> ExecuteProcedureOutPutValue(string procName)
         {
             IHashObject outputValues;
             ExecuteOutputParameterProcedureAndReturnValue(procName, out outputValues);
-            return new Dictionary<string, object>(outputValues, StringComparer.OrdinalIgnoreCase);
+            Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            foreach (KeyValuePair<string, object> output in outputValues)
+            {
+                values[output.Key.TrimStart('@')] = output.Value;
+            }
+            return values;
         }
     }
 }

@@ -404,7 +404,7 @@ namespace DLL.BasicInfo
         /// </summary>
         public static IHashObject GetPosList(string dbName, string sztypeid, string operatorid, string menid, int cusMode, int leveal, string ktypeid, int page, int limit)
         {
-            if (sztypeid == "")
+            if (string.IsNullOrEmpty(sztypeid))
             {
                 sztypeid = "%";
             }
