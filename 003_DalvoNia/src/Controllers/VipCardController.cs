@@ -160,10 +160,12 @@ namespace DalvoNia.Controllers
         [HttpGet]
         public HttpResponseMessage CheckVipAdaptMen(int menid, int carid)
         {
+            // 任务线程上没有HttpContext.Current，先取当前账套
+            string dbname = CurrentDB;
             Task<HttpResponseMessage> task = new Task<HttpResponseMessage>(delegate {
             HashObject reuslt = new HashObject();
             string msg = "";
-            if (VipCardDLL.CheckVipAdaptMen(CurrentDB, menid, carid, out msg))
+            if (VipCardDLL.CheckVipAdaptMen(dbname, menid, carid, out msg))
             {
                 reuslt["errorcode"] = 0;
                 reuslt["successmsg"] = msg;
@@ -185,7 +187,9 @@ namespace DalvoNia.Controllers
         [HttpGet]
         public HttpResponseMessage GetVipCardTypeConfig()
         {
-            Task<HttpResponseMessage> task = new Task<HttpResponseMessage>(() => ResultToJson.toJson(VipCardDLL.GetCardTypeByExtent(CurrentDB), true));
+            // 任务线程上没有HttpContext.Current，先取当前账套
+            string dbname = CurrentDB;
+            Task<HttpResponseMessage> task = new Task<HttpResponseMessage>(() => ResultToJson.toJson(VipCardDLL.GetCardTypeByExtent(dbname), true));
             task.Start();
             return task.ContinueWith<HttpResponseMessage>(delegate (Task<HttpResponseMessage> rtnTask) {
             return rtnTask.Result;
