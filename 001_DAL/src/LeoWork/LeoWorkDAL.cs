@@ -128,7 +128,7 @@ namespace DAL.LeoWork
             // Drafts in states 4 and 5 and lines with ptypeidtype 1 are left out of every figure
             // here.
             sql += " FROM      DlyndxRetail ndx ,DlyRetail dly WHERE     dly.vchcode = ndx.vchcode AND ndx.vchtype IN ( 12, 13 ) ";
-            sql += " AND ndx.draft NOT IN ( 4, 5 ) AND dly.ptypeidtype <> 1 AND WORKNUM = ' + WorkNum ";
+            sql += " AND ndx.draft NOT IN ( 4, 5 ) AND dly.ptypeidtype <> 1 AND WORKNUM = @worknum ";
             sql += " ) dly";
             sql += " ) a ON a.worknum = l.ID ";
             sql += " WHERE   l.ID = @worknum ";
@@ -137,6 +137,7 @@ namespace DAL.LeoWork
             using (GraspDBHelper mydb = new GraspDBHelper(dbName))
             {
                 // Returns an empty object when no shift has this ID.
+                mydb.AddParameter("@worknum", worknum);
                 DataRow dr = mydb.ExecuteFirstRowSQL(sql);
                 if (dr != null)
                 {
