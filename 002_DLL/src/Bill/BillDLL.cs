@@ -356,7 +356,7 @@ namespace DLL.Bill
                     // Select returns a row array, and ToDataTable rebuilds a table that still has
                     // the added column, which is then dropped so the caller sees the original
                     // columns.
-                    retTable = DLL.Utils.Helpers.ToDataTable(retTable.Select("vchtype=13"));
+                    retTable = DLL.Utils.Helpers.ToDataTable(retTable.Select("vchtype=13"), retTable);
                     retTable.Columns.Remove("type");
                     paging();
                     break;
@@ -382,7 +382,7 @@ namespace DLL.Bill
                         }
                         // Only rows whose Number appears among the parked retail rows are kept.
                         // With either table empty, the result is an empty table with no columns.
-                        retTable = DLL.Utils.Helpers.ToDataTable(retTable.Select("type=2"));
+                        retTable = DLL.Utils.Helpers.ToDataTable(retTable.Select("type=2"), retTable);
                         retTable.Columns.Remove("type");
                     }
                     else
@@ -394,7 +394,7 @@ namespace DLL.Bill
                 case 3://现场
                     if (retTable.Rows.Count > 0)
                     {
-                        retTable = DLL.Utils.Helpers.ToDataTable(retTable.Select("vchtype=12"));
+                        retTable = DLL.Utils.Helpers.ToDataTable(retTable.Select("vchtype=12"), retTable);
                         var isequal = false;
                         if (retailtable.Rows.Count > 0)
                         {
@@ -416,7 +416,7 @@ namespace DLL.Bill
                             }
                             // Rows matched to a parked bill get type 2, so "type is null" keeps
                             // only the on-site bills that are not parked.
-                            retTable = DLL.Utils.Helpers.ToDataTable(retTable.Select("type is null"));//排除封存 
+                            retTable = DLL.Utils.Helpers.ToDataTable(retTable.Select("type is null"), retTable);//排除封存 
                         }
                         // If retailtable is empty, no rows are excluded, and every vchtype 12 row
                         // is returned.
@@ -457,8 +457,8 @@ namespace DLL.Bill
             // Format code 4 matches the vchtype 4 used for the stored-value bill below.
             var szNumberformat = aDAL.GetSNFormat(dbname, 4);
 
-            // nWork is added under both "nWork" and "nwork". Add throws if param already holds any
-            // of these keys, so the caller must pass a hash without them.
+            // nWork is also set under "nwork" (the same key where keys ignore case). Add throws if
+            // param already holds any of the other keys, so the caller must pass a hash without them.
             param.Add("nWork", 2);
             param.Add("nVchcode", 0);
             param.Add("nVchcodeNew", 0);
@@ -468,7 +468,7 @@ namespace DLL.Bill
             param.Add("szNumber", "");
             param.Add("szComputer", "");
             param.Add("szBtypeid", "");
-            param.Add("nwork", 2);
+            param["nwork"] = 2;
             var sSqlResult = aDAL.GetVchNumberByRetailPendAccount(dbname, param);
             // Only a return of 0 continues. Any other value aborts before anything is written.
             if (Convert.ToInt32(sSqlResult["ret"]) == 0)

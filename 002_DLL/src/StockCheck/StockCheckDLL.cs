@@ -106,9 +106,11 @@ namespace DLL.StockCheck
         {
             // Each item is updated in place, so the array that is returned is the same one that
             // was passed in. An item with no stock row keeps whatever stockqty and total it
-            // already had, and later reads them as decimals.
-            foreach (IHashObject checkItem in checkData)
+            // already had, and later reads them as decimals. Items posted as JSON text (the
+            // isUpdata = false callers) are read here and written back as JSON text.
+            for (int i = 0; i < checkData.Length; i++)
             {
+                IHashObject checkItem = checkData[i] as IHashObject ?? JavaScriptSerializer.CreateInstance().Deserialize<IHashObject>(checkData[i].ToString());
                 // This makes one stock query per item, all sharing the same warehouse, date and
                 // operator from pageParams.
                 DataTable dt = dal.GetOneGoodsStock(dbName, checkItem.GetValue<string>("ptypeid"), pageParams.GetValue<string>("ktypeid"), pageParams.GetValue<string>("enddate"), pageParams.GetValue<string>("operatorid"));
@@ -118,6 +120,8 @@ namespace DLL.StockCheck
                     checkItem["stockqty"] = Convert.ToDecimal(dr["StockQty"]);
                     checkItem["total"] = Convert.ToDecimal(dr["total"]);
                 }
+                if (!(checkData[i] is IHashObject))
+                    checkData[i] = JavaScriptSerializer.CreateInstance().Serialize(checkItem);
             }
 
             return checkData;

@@ -15,11 +15,12 @@ namespace DLL.Utils
         /// DataRow数组转DataTable（列与原表相同）
         /// </summary>
         /// <param name="rows">DataTable.Select的结果</param>
-        /// <returns>无行时返回无列的空表</returns>
-        public static DataTable ToDataTable(DataRow[] rows)
+        /// <param name="table">Select的原表：无行时返回其空结构</param>
+        /// <returns>无行且未给原表时返回无列的空表</returns>
+        public static DataTable ToDataTable(DataRow[] rows, DataTable table = null)
         {
             if (rows.Length == 0)
-                return new DataTable();
+                return table == null ? new DataTable() : table.Clone();
             DataTable dt = rows[0].Table.Clone();
             foreach (DataRow row in rows)
             {

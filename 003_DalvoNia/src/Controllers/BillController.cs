@@ -121,6 +121,7 @@ namespace DalvoNia.Controllers
         [HttpGet]
         public HttpResponseMessage GetRetailVch(string operatorid, string bdate, string edate,string btypeid,string ktypeid,string etypeid,string etype2id,string menID, int limit, string number ,int type = 0, int page = -1)
         {
+            var dbname = CurrentDB;
             var task = new Task<HttpResponseMessage>(() =>
             {
                 IHashObject result = new HashObject();
@@ -173,7 +174,7 @@ namespace DalvoNia.Controllers
                     result.Add("page", page);
                     result.Add("limit", limit);
                     result.Add("type", type);
-                    tab = BillDLL.GetRetailVch(CurrentDB, result);
+                    tab = BillDLL.GetRetailVch(dbname, result);
                 };
 
                 // The delegates run in the order they are added, so the voucher list is filled
@@ -190,7 +191,7 @@ namespace DalvoNia.Controllers
                     _params.Add("szMenID", menID);
                     // The pending-account list always asks for page -1 with limit 10, whatever
                     // page and limit the caller sent.
-                    tab1 = BillDLL.GetRetailPendAccountList(CurrentDB,_params, -1, 10);
+                    tab1 = BillDLL.GetRetailPendAccountList(dbname,_params, -1, 10);
                 };
                 action();
                 DataTable balistLpList;
@@ -234,6 +235,7 @@ namespace DalvoNia.Controllers
         [HttpGet]
         public HttpResponseMessage GetRetailVchDetail(string vchcode)
         {
+            var dbname = CurrentDB;
             var task = new Task<HttpResponseMessage>(() =>
             {
                 IHashObject result = new HashObject();
@@ -244,7 +246,7 @@ namespace DalvoNia.Controllers
                     return Helpers.ToErrorJson(result, ErrorCode.时间大于当前时间, "时间格式错误");
                 }
                 result.Add("vchcode", vchcode);
-                var table = BillDLL.GetRetailVchDetail(CurrentDB,result);
+                var table = BillDLL.GetRetailVchDetail(dbname,result);
                 ((IDictionary<string, object>)result)["lists"] = table;
                 return ResultToJson.toJson(result, true);
             });
@@ -300,6 +302,7 @@ namespace DalvoNia.Controllers
         public HttpResponseMessage GetRetailPendAccountList(string szBeginDate, string szEndDate, string szNumber,
             string szBtypeID, string szEtypeID, string szMenID,int limit, int page = -1)
         {
+            var dbname = CurrentDB;
             var task=new Task<HttpResponseMessage>(() => {
                 IHashObject _params = new HashObject();
                 _params.Add("szBeginDate", szBeginDate);
@@ -327,7 +330,7 @@ namespace DalvoNia.Controllers
                         {
                             return Helpers.ToErrorJson(_params, ErrorCode.时间大于当前时间,"开始时间大于结束时间");
                         }
-                        _params = BillDLL.GetRetailPendAccountList(CurrentDB,_params, page, limit);
+                        _params = BillDLL.GetRetailPendAccountList(dbname,_params, page, limit);
                         return ResultToJson.toJson(_params, true);
                     }
                 }
