@@ -152,12 +152,11 @@ namespace DalvoNia.Tests
         }
 
         /// <summary>
-        /// The voucher and apply-bill steps run on Proc classes, which bind only the parameters that
-        /// the procedure's syscolumns rows list; the stand-in cannot tell those rows apart by
-        /// procedure, so the seed has none and these calls are journaled by name only.
+        /// The voucher and apply-bill steps run on Proc classes, which bind the parameters that the
+        /// procedure's syscolumns rows list.
         /// </summary>
         [Fact]
-        public void AVoucherIsSavedWithItsLinesAndCheckedUpToTheFirstWarning()
+        public void AVoucherIsSavedCheckedUpToTheFirstWarningPostedAndItsDraftCleared()
         {
             long mark = host.JournalMark();
             var bill = new
@@ -172,10 +171,15 @@ namespace DalvoNia.Tests
             Assert.Equal(509, ret.GetValue<int>("errorcode"));
             Assert.Equal(1, ret.GetValue<int>("warnType"));
             Assert.Equal("-3", Item(ret, "table").GetValue<string>("qty"));
+            Assert.Equal(0, Post("PassVchBill/PassVch", new { billData = Json(new { vchtype = 11, vchcode = 7201, oldvchcode = 0, draft = 3 }) }).GetValue<int>("errorcode"));
+            Assert.Equal(0, Post("PassVchBill/DeleteSaveDraft", new { billData = Json(new { vchtype = 11, vchcode = 7201 }) }).GetValue<int>("errorcode"));
             string journal = host.JournalSince(mark);
-            Assert.Contains("PROC Z_Insertdlyndx", journal);
-            Assert.Contains("PROC Z_InsertBakdly", journal);
-            Assert.Contains("PROC p_hh_CheckMutuBakDly", journal);
+            Assert.Contains("PROC Z_Insertdlyndx @date=2024-05-01 @number=XS-2024-05-01-0001 @vchtype=11", journal);
+            Assert.Contains("PROC Z_InsertBakdly @szrowid=", journal);
+            Assert.Contains("PROC p_hh_CheckMutuBakDly @modidly=0 @checkmode=509", journal);
+            Assert.Contains("PROC Z_createDraftDly @modidly=0 @nadraft=3 @oldvchcode=0 @newvchcode=7201", journal);
+            Assert.Contains("PROC Z_CreateDly @nvchcode=7201", journal);
+            Assert.Contains("PROC p_hh_DeleteSaveDraftDly @product_trade=0 @nmodi=0 @vchtype=11 @newvchcode=7201", journal);
         }
 
         [Fact]
@@ -189,7 +193,7 @@ namespace DalvoNia.Tests
             Assert.Equal(0, Post("PassVchBill/UpdateDlyRation", new { operatorid = "00001", vchcode = 7501, details = Json(new[] { line }) }).GetValue<int>("errorcode"));
             Assert.Equal(0, Get("PassVchBill/IsMultAudingBill", "vchtype=147").GetValue<int>("errorcode"));
             string journal = host.JournalSince(mark);
-            foreach (string proc in new[] { "p_hh_RationManage", "p_hh_GetRationManage", "p_hh_UpdateDlyRation", "z_GetFlowName" })
+            foreach (string proc in new[] { "p_hh_RationManage @mode=0", "p_hh_GetRationManage", "p_hh_UpdateDlyRation @mode=1 @vchcode=7501", "z_GetFlowName @nmode=1 @nvchtype=147" })
                 Assert.Contains("PROC " + proc, journal);
         }
 

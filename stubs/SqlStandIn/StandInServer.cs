@@ -9,7 +9,8 @@
 // - SQL text: statements in order. SELECT reads the first table after FROM (a table absent from the
 //   seed gives no rows); a row is returned when it meets every `column = @param`, `column = 'text'`,
 //   `column = number` condition of the statement whose column that table has (alias prefixes such as
-//   `l.` dropped); other conditions, joins, TOP and ORDER BY are ignored. Values compare as text
+//   `l.` dropped; `column = object_id(N'name')` counts as `column = 'name'`, so the procedures'
+//   parameter lists that DAL.Proc reads from syscolumns come from syscolumns rows keyed by id = name); other conditions, joins, TOP and ORDER BY are ignored. Values compare as text
 //   without case, as numbers when both sides are numbers. A select list that is only
 //   `count(...) [as] name` gives one row with that count. IF [NOT] EXISTS (SELECT ...) stmt
 //   [ELSE stmt] uses the same rule. INSERT INTO t(cols) VALUES(...) adds a row (table and columns
@@ -501,6 +502,11 @@ namespace SqlStandIn
                 value = t.Value;
             else if (withNull && Is(k, "NULL"))
                 value = DBNull.Value;
+            else if (Is(k, "object_id") && Is(k + 1, "(") && k + 3 < tokens.Count && tokens[k + 2].Kind == 's' && Is(k + 3, ")"))
+            {
+                value = tokens[k + 2].Value;
+                next = k + 4;
+            }
             else if (t.Text == "-" && k + 1 < tokens.Count && tokens[k + 1].Kind == 'n')
             {
                 next = k + 2;
