@@ -28,7 +28,7 @@ start() {
     dotnet build 003_DalvoNia/DalvoNia.csproj -nologo -v q
     mkdir -p "$RUN" 003_DalvoNia/App_Data
     cat > "$RUN/apache.conf" <<CONF
-ServerRoot /etc/apache2
+ServerRoot $RUN
 ServerName localhost
 PidFile $RUN/apache.pid
 ErrorLog $RUN/apache-error.log
