@@ -1,6 +1,6 @@
 // Stand-in for the Carpa framework's hash objects (Carpa.Web.Script), written only from how this
-// project calls them: a case-insensitive string-keyed dictionary with typed reads.
-using System;
+// project calls them: a string-keyed dictionary (keys match by case, as BillDLL's "nWork"/"nwork" pair
+// needs) with typed reads.
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
@@ -33,9 +33,9 @@ namespace Carpa.Web.Script
 
     public class HashObject : Dictionary<string, object>, IHashObject
     {
-        public HashObject() : base(StringComparer.OrdinalIgnoreCase) { }
+        public HashObject() { }
 
-        public HashObject(IDictionary<string, object> values) : base(values, StringComparer.OrdinalIgnoreCase) { }
+        public HashObject(IDictionary<string, object> values) : base(values) { }
 
         /// <summary>
         /// The value under key converted to T; default(T) when the key is missing.

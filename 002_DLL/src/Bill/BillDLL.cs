@@ -457,8 +457,8 @@ namespace DLL.Bill
             // Format code 4 matches the vchtype 4 used for the stored-value bill below.
             var szNumberformat = aDAL.GetSNFormat(dbname, 4);
 
-            // nWork is also set under "nwork" (the same key where keys ignore case). Add throws if
-            // param already holds any of the other keys, so the caller must pass a hash without them.
+            // nWork is added under both "nWork" and "nwork". Add throws if param already holds any
+            // of these keys, so the caller must pass a hash without them.
             param.Add("nWork", 2);
             param.Add("nVchcode", 0);
             param.Add("nVchcodeNew", 0);
@@ -468,7 +468,7 @@ namespace DLL.Bill
             param.Add("szNumber", "");
             param.Add("szComputer", "");
             param.Add("szBtypeid", "");
-            param["nwork"] = 2;
+            param.Add("nwork", 2);
             var sSqlResult = aDAL.GetVchNumberByRetailPendAccount(dbname, param);
             // Only a return of 0 continues. Any other value aborts before anything is written.
             if (Convert.ToInt32(sSqlResult["ret"]) == 0)
