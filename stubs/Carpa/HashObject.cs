@@ -1,6 +1,7 @@
 // Stand-in for the Carpa framework's hash objects (Carpa.Web.Script), written only from how this
 // project calls them: a string-keyed dictionary (keys match by case, as BillDLL's "nWork"/"nwork" pair
 // needs) with typed reads.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
