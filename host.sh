@@ -31,6 +31,7 @@ start() {
 ServerRoot $RUN
 ServerName localhost
 PidFile $RUN/apache.pid
+DefaultRuntimeDir $RUN
 ErrorLog $RUN/apache-error.log
 Listen 127.0.0.1:$PORT
 LoadModule mpm_prefork_module /usr/lib/apache2/modules/mod_mpm_prefork.so
