@@ -21,22 +21,19 @@ namespace DalvoNia.Tests
         public static readonly string Root = FindRoot();
         private static readonly string Base = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("PORT") ?? "8090") + "/api/";
         private readonly HttpClient http = new HttpClient();
-        private readonly bool started;
         private string token;
 
+        /// <summary>
+        /// A freshly started app: the tests change its stand-in's rows (e.g. unbinding POS2).
+        /// </summary>
         public Host()
         {
-            if (!Answers())
-            {
-                Run("start");
-                started = true;
-            }
+            Run("start");
         }
 
         public void Dispose()
         {
-            if (started)
-                Run("stop");
+            Run("stop");
         }
 
         private static string FindRoot()
@@ -45,12 +42,6 @@ namespace DalvoNia.Tests
             while (!File.Exists(Path.Combine(dir, "DalvoNia.slnx")))
                 dir = Path.GetDirectoryName(dir.TrimEnd('/'));
             return dir;
-        }
-
-        private bool Answers()
-        {
-            try { return http.GetAsync(Base + "Account/GetVer").Result.IsSuccessStatusCode; }
-            catch (Exception) { return false; }
         }
 
         private static void Run(string verb)
