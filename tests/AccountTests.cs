@@ -29,7 +29,7 @@ namespace DalvoNia.Tests
         {
             var ret = host.Get("Account/GetZt", "dogNo=8888");
             Assert.Equal(0, ret.GetValue<int>("errorcode"));
-            Assert.Contains("POSDB", JsonOf(ret));
+            Assert.Contains("POSDB", Host.Json(ret));
             Assert.Equal(DLL.Utils.Numeric.ERROR_BIND_DOG_NO, host.Get("Account/GetZt", "dogNo=").GetValue<int>("errorcode"));
         }
 
@@ -38,7 +38,7 @@ namespace DalvoNia.Tests
         {
             var ret = host.Get("Account/GetMen", "dbName=POSDB");
             Assert.Equal(0, ret.GetValue<int>("errorcode"));
-            Assert.Contains("总店", JsonOf(ret));
+            Assert.Contains("总店", Host.Json(ret));
         }
 
         [Fact]
@@ -89,11 +89,6 @@ namespace DalvoNia.Tests
         {
             request.Headers.Remove(header);
             request.Headers.Add(header, value);
-        }
-
-        public static string JsonOf(object value)
-        {
-            return Carpa.Web.Ajax.JavaScriptSerializer.CreateInstance().Serialize(value);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Carpa.Web.Ajax;
 using Carpa.Web.Script;
 using DLL.Utils;
 using Xunit;
@@ -23,22 +22,12 @@ namespace DalvoNia.Tests
 
         private IHashObject Post(string action, object body)
         {
-            return host.Post(action, Json(body), host.Token);
+            return host.Post(action, Host.Json(body), host.Token);
         }
 
         private IHashObject Get(string action, string query)
         {
             return host.Get(action, query, host.Token);
-        }
-
-        private static string Json(object value)
-        {
-            return JavaScriptSerializer.CreateInstance().Serialize(value);
-        }
-
-        private static IHashObject Item(IHashObject ret, string key, int i = 0)
-        {
-            return (IHashObject)ret.GetValue<object[]>(key)[i];
         }
 
         private static object RetailBill(string btypeid)
@@ -58,7 +47,7 @@ namespace DalvoNia.Tests
         public void SaveBillWritesTheHeaderThenItsLinesUnderTheNewVchcodes()
         {
             long mark = host.JournalMark();
-            var ret = Post("Bill/SaveBill", new { saveMode = 0, billData = Json(RetailBill("00001")) });
+            var ret = Post("Bill/SaveBill", new { saveMode = 0, billData = Host.Json(RetailBill("00001")) });
             Assert.Equal(0, ret.GetValue<int>("errorcode"));
             Assert.Equal("7101", ret.GetValue<string>("retailvchcode"));
             Assert.Equal("7102", ret.GetValue<string>("bakvchcode"));
@@ -69,7 +58,7 @@ namespace DalvoNia.Tests
             Assert.Contains("@ATYPEID=ǒǜ000040000300007 @BTYPEID=ǒǜ00001 @ETYPEID=ǒǜ00001 @KTYPEID=ǒǜ00001 @KWTYPEID=ǒǜ @PTYPEID=ǒǜ @QTY=ǒǜ0 ", journal);
 
             mark = host.JournalMark();
-            ret = Post("Bill/SaveBillDlyA", new { retailVchcode = "7101", bakVchcode = "7102", billData = Json(new { atypeid = S + "000040000300007" + S + "000040000300008", total = S + "15" + S + "5" }) });
+            ret = Post("Bill/SaveBillDlyA", new { retailVchcode = "7101", bakVchcode = "7102", billData = Host.Json(new { atypeid = S + "000040000300007" + S + "000040000300008", total = S + "15" + S + "5" }) });
             Assert.Equal(0, ret.GetValue<int>("errorcode"));
             Assert.Contains("@RetailVCHCODE=7101 @BakVCHCODE=7102", host.JournalSince(mark));
             Assert.Contains("@QTY=ǒǜ0ǒǜ0 ", host.JournalSince(mark));
@@ -102,9 +91,9 @@ namespace DalvoNia.Tests
             Assert.True(host.Post("Bill/HaveHangUpBill?workNum=7001", "{}", host.Token).GetValue<bool>("returnvalue"));
             long mark = host.JournalMark();
             var hang = Get("Bill/GetHangData", "draft=4&worknum=7001&btypeid=00001&ktypeid=00001");
-            Assert.Equal("7105", Item(hang, "lists").GetValue<string>("vchcode"));
+            Assert.Equal("7105", Host.Row(hang, "lists").GetValue<string>("vchcode"));
             Assert.Contains("| @draft=4 @worknum=7001 @btypeid=00001 @ktypeid=00001", host.JournalSince(mark));
-            Assert.Equal("矿泉水", Item(Get("Bill/GetSubData", "mode=1&vchcode=7105&ktypeid=00001&date=2024-05-01"), "lists").GetValue<string>("pfullname"));
+            Assert.Equal("矿泉水", Host.Row(Get("Bill/GetSubData", "mode=1&vchcode=7105&ktypeid=00001&date=2024-05-01"), "lists").GetValue<string>("pfullname"));
             Assert.Contains("PROC p_hh_GetLoadSubData @cmode=1 @Avchcode=7105 @Aktypeid=00001 @Adate=2024-05-01", host.JournalSince(mark));
 
             Assert.Equal(1, Post("Bill/DeleteHangUpBill", new { worknum = "7002" }).GetValue<int>("returnvalue"));
@@ -114,19 +103,19 @@ namespace DalvoNia.Tests
         [Fact]
         public void RetailBillsAreQueriedMarkedParkedOrOnSiteAndShownInDetail()
         {
-            Assert.Equal("7101", Item(Get("Bill/GetRetailVch", "number=&mode=0&operatorid=00001&menid=1"), "lists").GetValue<string>("vchcode"));
+            Assert.Equal("7101", Host.Row(Get("Bill/GetRetailVch", "number=&mode=0&operatorid=00001&menid=1"), "lists").GetValue<string>("vchcode"));
             long mark = host.JournalMark();
             var ret = Get("Bill/GetRetailVch", Vch + "&type=0&page=0");
             Assert.Equal(2, ret.GetValue<int>("totalcount"));
-            Assert.Equal(3, Item(ret, "lists", 0).GetValue<int>("type"));
-            Assert.Equal(2, Item(ret, "lists", 1).GetValue<int>("type"));
+            Assert.Equal(3, Host.Row(ret, "lists", 0).GetValue<int>("type"));
+            Assert.Equal(2, Host.Row(ret, "lists", 1).GetValue<int>("type"));
             string journal = host.JournalSince(mark);
             Assert.Contains("PROC p_hh_Retail @btypeid=00001 @ktypeid=00001 @etypeid=00001 @inputid=00001 @stardate=2024-05-01 @enddate=2024-05-01 23:59:59 @OPERATORID=00001 @Topmode=1", journal);
             Assert.Contains("PROC p_hh_GetRetailPendAccountList @szBeginDate=2024-05-01 @szEndDate=2024-05-01 23:59:59", journal);
 
-            Assert.Equal("5", Item(Get("Bill/GetRetailVchDetail", "vchcode=7107"), "lists").GetValue<string>("qty"));
+            Assert.Equal("5", Host.Row(Get("Bill/GetRetailVchDetail", "vchcode=7107"), "lists").GetValue<string>("qty"));
             ret = Get("Bill/GetRetailVchDly", "vchcode=7101&operatorid=00001&isDeposit=0");
-            Assert.Equal("20.00", Item(ret, "lists").GetValue<string>("total"));
+            Assert.Equal("20.00", Host.Row(ret, "lists").GetValue<string>("total"));
             Assert.Equal(0m, ret.GetValue<decimal>("xjtotal"));
             Assert.Contains("PROC p_hh_getretailvchdly @nvchcode=7101 @szoperid=00001 @IsDeposit=0", host.JournalSince(mark));
         }
@@ -135,7 +124,7 @@ namespace DalvoNia.Tests
         public void PendingAccountsAreListedAndAPaymentBooksAGatheringBill()
         {
             var list = Get("Bill/GetRetailPendAccountList", "szBeginDate=2024-05-01&szEndDate=2024-05-01%2023:59:59&szNumber=&szBtypeID=00002&szEtypeID=00001&szMenID=1&limit=10&page=0");
-            Assert.Equal("LS-2024-05-01-0007", Item(list, "lists").GetValue<string>("Number"));
+            Assert.Equal("LS-2024-05-01-0007", Host.Row(list, "lists").GetValue<string>("Number"));
 
             long mark = host.JournalMark();
             var ret = Post("Bill/RetailPendAccountSave", new
@@ -164,15 +153,15 @@ namespace DalvoNia.Tests
                 vchtype = 11, vchcode = 0, billopenstate = 0, draft = 3, date = "2024-05-01", number = "XS-2024-05-01-0001", btypeid = "00001", etypeid = "00001", ktypeid = "00001",
                 inputno = "00001", guid = "6f1c7a1e-7201-4c1b-9a7e-2d3c4b5a7201", total = 20, details = new[] { new { colrowno = 1, ptypeid = "00001", qty = 2, price = 10, total = 20 } }
             };
-            var ret = Post("PassVchBill/SaveBill", new { billData = Json(bill) });
+            var ret = Post("PassVchBill/SaveBill", new { billData = Host.Json(bill) });
             Assert.Equal(0, ret.GetValue<int>("errorcode"));
             Assert.Equal(7201, ret.GetValue<int>("vchcode"));
-            ret = Post("PassVchBill/CheckVchDataNew", new { billData = Json(new { vchtype = 11, vchcode = 7202, draft = 3, checkmodes = "509" }) });
+            ret = Post("PassVchBill/CheckVchDataNew", new { billData = Host.Json(new { vchtype = 11, vchcode = 7202, draft = 3, checkmodes = "509" }) });
             Assert.Equal(509, ret.GetValue<int>("errorcode"));
             Assert.Equal(1, ret.GetValue<int>("warnType"));
-            Assert.Equal("-3", Item(ret, "table").GetValue<string>("qty"));
-            Assert.Equal(0, Post("PassVchBill/PassVch", new { billData = Json(new { vchtype = 11, vchcode = 7201, oldvchcode = 0, draft = 3 }) }).GetValue<int>("errorcode"));
-            Assert.Equal(0, Post("PassVchBill/DeleteSaveDraft", new { billData = Json(new { vchtype = 11, vchcode = 7201 }) }).GetValue<int>("errorcode"));
+            Assert.Equal("-3", Host.Row(ret, "table").GetValue<string>("qty"));
+            Assert.Equal(0, Post("PassVchBill/PassVch", new { billData = Host.Json(new { vchtype = 11, vchcode = 7201, oldvchcode = 0, draft = 3 }) }).GetValue<int>("errorcode"));
+            Assert.Equal(0, Post("PassVchBill/DeleteSaveDraft", new { billData = Host.Json(new { vchtype = 11, vchcode = 7201 }) }).GetValue<int>("errorcode"));
             string journal = host.JournalSince(mark);
             Assert.Contains("PROC Z_Insertdlyndx @date=2024-05-01 @number=XS-2024-05-01-0001 @vchtype=11", journal);
             Assert.Contains("PROC Z_InsertBakdly @szrowid=", journal);
@@ -187,10 +176,10 @@ namespace DalvoNia.Tests
         {
             long mark = host.JournalMark();
             var ndx = Post("PassVchBill/LoadApplyBillNdx", new { page = 0, limit = 10, posmenid = 1, operatorid = "00001", begindate = "2024-05-01", enddate = "2024-05-31", number = "", mode = 0 });
-            Assert.Equal("QG-2024-05-02-0001", Item(ndx, "lists").GetValue<string>("number"));
-            Assert.Equal("24", Item(Post("PassVchBill/LoadApplyBillDly", new { page = 0, limit = 10, operatorid = "00001", vchcode = 7501, mode = 0 }), "lists").GetValue<string>("qty"));
+            Assert.Equal("QG-2024-05-02-0001", Host.Row(ndx, "lists").GetValue<string>("number"));
+            Assert.Equal("24", Host.Row(Post("PassVchBill/LoadApplyBillDly", new { page = 0, limit = 10, operatorid = "00001", vchcode = 7501, mode = 0 }), "lists").GetValue<string>("qty"));
             var line = new { mode = 1, dlyorder = 1, acceptqty = 6, assacceptqty = 6, acceptsideqty = 0, acceptpgholqty = 0, acceptpgholinqty = 0 };
-            Assert.Equal(0, Post("PassVchBill/UpdateDlyRation", new { operatorid = "00001", vchcode = 7501, details = Json(new[] { line }) }).GetValue<int>("errorcode"));
+            Assert.Equal(0, Post("PassVchBill/UpdateDlyRation", new { operatorid = "00001", vchcode = 7501, details = Host.Json(new[] { line }) }).GetValue<int>("errorcode"));
             Assert.Equal(0, Get("PassVchBill/IsMultAudingBill", "vchtype=147").GetValue<int>("errorcode"));
             string journal = host.JournalSince(mark);
             foreach (string proc in new[] { "p_hh_RationManage @mode=0", "p_hh_GetRationManage", "p_hh_UpdateDlyRation @mode=1 @vchcode=7501", "z_GetFlowName @nmode=1 @nvchtype=147" })
@@ -202,7 +191,7 @@ namespace DalvoNia.Tests
         {
             Assert.Equal("12", Post("StockCheck/AddOneCheckTag", new { ktypeid = "00001", operatorid = "00001" }).GetValue<string>("updatetag"));
             long mark = host.JournalMark();
-            string line = Json(new { prec = "101", ptypeid = "00001", goodsid = "00001", checkednumber = 18, costmode = "0" });
+            string line = Host.Json(new { prec = "101", ptypeid = "00001", goodsid = "00001", checkednumber = 18, costmode = "0" });
             var ret = Post("StockCheck/SaveCheckData", new { krec = "1", erec = "1", enddate = "2024-05-01", ktypeid = "00001", etypeid = "00001", operatorid = "00001", checkdata = new[] { line } });
             Assert.Equal(0, ret.GetValue<int>("errorcode"));
             string journal = host.JournalSince(mark);
@@ -225,9 +214,9 @@ namespace DalvoNia.Tests
             };
             var counts = new[] { new { krec = "1", enddate = "2024-05-01", ktypeid = "00001", etypeid = "00001", operatorid = "00001", ptypelist = new[] { new { prec = "101", ptypeid = "00001", checkednumber = 18 } } } };
             long mark = host.JournalMark();
-            var ret = Post("TranData/DataUp", new { billdata = Json(bills), checkdata = Json(counts) });
+            var ret = Post("TranData/DataUp", new { billdata = Host.Json(bills), checkdata = Host.Json(counts) });
             Assert.Equal(0, ret.GetValue<int>("errorcode"));
-            Assert.Equal(0, Item(ret, "checkdata").GetValue<IHashObject>("checkdata").GetValue<int>("errorcode"));
+            Assert.Equal(0, Host.Row(ret, "checkdata").GetValue<IHashObject>("checkdata").GetValue<int>("errorcode"));
             string journal = host.JournalSince(mark);
             Assert.Contains("PROC p_hh_PosTranLEOWORK @DealType=1 @DealGUID=" + guid + " @OPERID=00001 @ID=7401", journal);
             Assert.Contains("PROC p_hh_PosTranDlyNdxRetail @DealType=1 @DealGUID=" + guid + " @Vchcode=7402", journal);
@@ -259,7 +248,7 @@ namespace DalvoNia.Tests
             Assert.Equal("invalid vchcode", ret.GetValue<string>("errormsg"));
             Assert.DoesNotContain("PROC", host.JournalSince(mark));
 
-            ret = Post("Bill/SaveBill", new { saveMode = 0, billData = Json(RetailBill("99999")) });
+            ret = Post("Bill/SaveBill", new { saveMode = 0, billData = Host.Json(RetailBill("99999")) });
             Assert.Equal(-133, ret.GetValue<int>("errorcode"));
             Assert.Equal("单位不存在或被分类！", ret.GetValue<string>("errormsg"));
             ret = Post("Bill/CheckMutuRetailData", new { saveOption = 0, vctype = 12, vchcode = 7103 });
@@ -279,8 +268,8 @@ namespace DalvoNia.Tests
         public void EachListTypeKeepsItsOwnBillsEvenWhenNoneMatch()
         {
             Assert.Empty(Get("Bill/GetRetailVch", Vch + "&type=1&page=-1").GetValue<object[]>("lists"));
-            Assert.Equal("7107", Item(Get("Bill/GetRetailVch", Vch + "&type=2&page=-1"), "lists").GetValue<string>("vchcode"));
-            Assert.Equal("7101", Item(Get("Bill/GetRetailVch", Vch + "&type=3&page=-1"), "lists").GetValue<string>("vchcode"));
+            Assert.Equal("7107", Host.Row(Get("Bill/GetRetailVch", Vch + "&type=2&page=-1"), "lists").GetValue<string>("vchcode"));
+            Assert.Equal("7101", Host.Row(Get("Bill/GetRetailVch", Vch + "&type=3&page=-1"), "lists").GetValue<string>("vchcode"));
             Assert.Empty(Get("Bill/GetRetailVch", Vch.Replace("number=", "number=0007") + "&type=3&page=-1").GetValue<object[]>("lists"));
         }
 

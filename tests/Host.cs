@@ -98,6 +98,19 @@ namespace DalvoNia.Tests
             return JavaScriptSerializer.CreateInstance().Deserialize<IHashObject>(body);
         }
 
+        public static string Json(object value)
+        {
+            return JavaScriptSerializer.CreateInstance().Serialize(value);
+        }
+
+        /// <summary>
+        /// Row i of the list under key in an answer.
+        /// </summary>
+        public static IHashObject Row(IHashObject answer, string key, int i = 0)
+        {
+            return (IHashObject)answer.GetValue<object[]>(key)[i];
+        }
+
         /// <summary>
         /// Three rounds of MD5 over the sorted characters, upper-case hex.
         /// </summary>

@@ -24,7 +24,7 @@ namespace DalvoNia.Tests
 
         private static string Field(IHashObject ret, int row, string key)
         {
-            return ((IHashObject)Lists(ret)[row]).GetValue<string>(key);
+            return Host.Row(ret, "lists", row).GetValue<string>(key);
         }
 
         private string Saved(string action, string json, out IHashObject ret)
@@ -118,7 +118,7 @@ namespace DalvoNia.Tests
             {
                 var ret = host.Get("VipCard/" + action, "page=0&limit=10", host.Token);
                 Assert.Equal(0, ret.GetValue<int>("errorcode"));
-                Assert.Contains(value, AccountTests.JsonOf(Lists(ret)));
+                Assert.Contains(value, Host.Json(Lists(ret)));
             }
         }
 

@@ -57,7 +57,7 @@ namespace Carpa.Web.Script
             return (T)ConvertTo(value, typeof(T), defaultValue);
         }
 
-        internal static object ConvertTo(object value, Type type, object defaultValue)
+        private static object ConvertTo(object value, Type type, object defaultValue)
         {
             if (type.IsInstanceOfType(value))
                 return value;
@@ -74,18 +74,15 @@ namespace Carpa.Web.Script
                 return new ArrayList((ICollection)value).ToArray();
             if (type == typeof(byte[]) && value is string)
                 return Convert.FromBase64String((string)value);
-            Type target = Nullable.GetUnderlyingType(type) ?? type;
             if (value is string)
             {
                 string text = ((string)value).Trim();
                 if (text == "")
                     return defaultValue;
-                if (target == typeof(bool) && (text == "0" || text == "1"))
+                if (type == typeof(bool) && (text == "0" || text == "1"))
                     return text == "1";
             }
-            if (target.IsEnum)
-                return Enum.ToObject(target, Convert.ToInt32(value));
-            return Convert.ChangeType(value, target);
+            return Convert.ChangeType(value, type);
         }
 
         public IHashObject Clone()
