@@ -72,6 +72,7 @@ namespace DalvoNia.Tests
             var draft = Post("Bill/CreateDraftDly", new { tradeVersion = 0, modiDly = 0, draft = 3, vchtype = 12, vchcode = 7101, oldVchcode = 0, saveoption = 0 });
             Assert.Equal(0, draft.GetValue<int>("errorcode"));
             Assert.Equal("00001", draft.GetValue<string>("ktypeid"));
+            Assert.Equal("00002", draft.GetValue<string>("kwtypeid"));
             Assert.Equal(0, Post("Bill/CreateDly", new { vchcode = 7102, oldVchcode = 0, hightauditstatus = 0, btypeid = "00001", total = 20, retailvchcode = 7101, gatherdate = "2024-05-01" }).GetValue<int>("errorcode"));
             Assert.Equal(0, Post("Bill/ClearDlyRetailData", new { tradeVersion = 0, saveOption = 0, retailVchcode = 7101, bakVchcode = 7102, total = 20 }).GetValue<int>("errorcode"));
             string journal = host.JournalSince(mark);
@@ -180,7 +181,13 @@ namespace DalvoNia.Tests
             Assert.Equal("24", Host.Row(Post("PassVchBill/LoadApplyBillDly", new { page = 0, limit = 10, operatorid = "00001", vchcode = 7501, mode = 0 }), "lists").GetValue<string>("qty"));
             var line = new { mode = 1, dlyorder = 1, acceptqty = 6, assacceptqty = 6, acceptsideqty = 0, acceptpgholqty = 0, acceptpgholinqty = 0 };
             Assert.Equal(0, Post("PassVchBill/UpdateDlyRation", new { operatorid = "00001", vchcode = 7501, details = Host.Json(new[] { line }) }).GetValue<int>("errorcode"));
-            Assert.Equal(0, Get("PassVchBill/IsMultAudingBill", "vchtype=147").GetValue<int>("errorcode"));
+            var flow = Get("PassVchBill/IsMultAudingBill", "vchtype=147");
+            Assert.Equal(0, flow.GetValue<int>("errorcode"));
+            Assert.Equal(2, flow.GetValue<int>("level"));
+            Assert.True(flow.GetValue<bool>("ismultauding"));
+            var noFlow = Get("PassVchBill/IsMultAudingBill", "vchtype=11");
+            Assert.Equal(0, noFlow.GetValue<int>("level"));
+            Assert.False(noFlow.GetValue<bool>("ismultauding"));
             string journal = host.JournalSince(mark);
             foreach (string proc in new[] { "p_hh_RationManage @mode=0", "p_hh_GetRationManage", "p_hh_UpdateDlyRation @mode=1 @vchcode=7501", "z_GetFlowName @nmode=1 @nvchtype=147" })
                 Assert.Contains("PROC " + proc, journal);

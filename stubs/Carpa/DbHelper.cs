@@ -106,12 +106,12 @@ namespace Carpa.Web.Script
 
         /// <summary>
         /// Runs the procedure; outputValues holds each output and input-output parameter under the
-        /// name it was added with.
+        /// name it was added with, found under any letter case.
         /// </summary>
         public int ExecuteOutputParameterProcedureAndReturnValue(string procName, out IHashObject outputValues)
         {
             Result result = Execute(procName, true, false);
-            outputValues = new HashObject();
+            outputValues = new HashObject(StringComparer.OrdinalIgnoreCase);
             foreach (var output in result.Outputs)
                 outputValues[output.Key] = output.Value;
             return result.ReturnValue;

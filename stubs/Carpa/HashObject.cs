@@ -1,6 +1,6 @@
 // Stand-in for the Carpa framework's hash objects (Carpa.Web.Script), written only from how this
 // project calls them: a string-keyed dictionary (keys match by case, as BillDLL's "nWork"/"nwork" pair
-// needs) with typed reads.
+// needs; a procedure's output values match without case, as their readers ask for them) with typed reads.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,6 +37,8 @@ namespace Carpa.Web.Script
         public HashObject() { }
 
         public HashObject(IDictionary<string, object> values) : base(values) { }
+
+        public HashObject(IEqualityComparer<string> comparer) : base(comparer) { }
 
         /// <summary>
         /// The value under key converted to T; default(T) when the key is missing.
