@@ -28,22 +28,27 @@ namespace DalvoNia.Tests
         public void ShiftIsOpenedFoundClosedAndSummed()
         {
             long mark = host.JournalMark();
-            var init = host.Post("LeoWork/InitLeoWork", "{\"menid\":\"1\",\"menname\":\"总店\",\"posno\":\"POS2\",\"operatorid\":\"00001\",\"onworkdate\":\"2024-05-07 08:30:00\"}", host.Token);
-            Assert.Equal(0, init.GetValue<int>("errorcode"));
+            var first = host.Post("LeoWork/InitLeoWork", "{\"menid\":\"1\",\"menname\":\"总店\",\"posno\":\"POS2\",\"operatorid\":\"00001\",\"onworkdate\":\"2024-05-07 08:30:00\"}", host.Token);
+            Assert.Equal(0, first.GetValue<int>("errorcode"));
             Assert.Contains("INSERT INTO LEOWORK(MenID, MEN, POS, OPERID, ONWORK, OFFWORK, isPos, PettyCash)", host.JournalSince(mark));
             Assert.Contains("@pos=POS2 @operid=00001 @ONWORK=2024-05-07 08:30:00", host.JournalSince(mark));
-            Assert.Equal(init.GetValue<string>("worknum"), host.Get("LeoWork/GetWorkNum", "uniqueID=" + init.GetValue<string>("uniqueid"), host.Token).GetValue<string>("worknum"));
+            var second = host.Post("LeoWork/InitLeoWork", "{\"menid\":\"1\",\"menname\":\"总店\",\"posno\":\"POS1\",\"operatorid\":\"00001\",\"onworkdate\":\"2024-05-07 09:00:00\"}", host.Token);
+            Assert.True(first.GetValue<int>("worknum") > 802 && second.GetValue<int>("worknum") > first.GetValue<int>("worknum"));
+            Assert.NotEqual(first.GetValue<string>("uniqueid"), second.GetValue<string>("uniqueid"));
+            foreach (var shift in new[] { first, second })
+                Assert.Equal(shift.GetValue<string>("worknum"), host.Get("LeoWork/GetWorkNum", "uniqueID=" + shift.GetValue<string>("uniqueid"), host.Token).GetValue<string>("worknum"));
 
             mark = host.JournalMark();
-            var close = host.Post("LeoWork/UpdateLeoWork", "{\"offwork\":\"2024-05-06 18:00:00\",\"uniqueid\":\"" + Shift801 + "\"}", host.Token);
+            var close = host.Post("LeoWork/UpdateLeoWork", "{\"offwork\":\"2024-05-07 18:00:00\",\"uniqueid\":\"" + first.GetValue<string>("uniqueid") + "\"}", host.Token);
             Assert.Equal(1, close.GetValue<int>("retrunvalue"));
-            Assert.Contains("UPDATE LEOWORK SET OFFWORK = @offwork WHERE uniqueID = @uniqueid | @offwork=2024-05-06 18:00:00 @uniqueid=" + Shift801, host.JournalSince(mark));
+            Assert.Contains("UPDATE LEOWORK SET OFFWORK = @offwork WHERE uniqueID = @uniqueid | @offwork=2024-05-07 18:00:00 @uniqueid=" + first.GetValue<string>("uniqueid"), host.JournalSince(mark));
 
             var info = host.Get("LeoWork/GetWorkNumInfo", "worknum=802&onwork=2024-05-05%2008:00:00&offwork=2024-05-05%2018:00:00&workuniqueid=" + Shift802 + "&operatorid=00001", host.Token);
             Assert.Equal("2024-05-05 08:00:00", info.GetValue<string>("onwork"));
             Assert.Equal("3", info.GetValue<string>("qty"));
             Assert.Equal("27.00", info.GetValue<string>("total"));
-            Assert.True(info.ContainsKey("ywbillcount") && info.ContainsKey("hypaytotal") && info.ContainsKey("atypedata"));
+            Assert.True(info.ContainsKey("ywbillcount") && info.ContainsKey("hypaytotal"));
+            Assert.Equal("000010000300001", Host.Row(info, "atypedata").GetValue<string>("atypeid"));
         }
 
         [Fact]

@@ -6,16 +6,21 @@
 //   [x].dbo., dbo.) and brackets are ignored; table and column names are case-insensitive.
 // - Every command is appended as one line to the file named by the appSetting "SqlStandInJournal"
 //   (no journal when unset): "PROC name @p=v ..." or "SQL text | @p=v ...".
-// - SQL text: statements in order. SELECT reads the first table after FROM (a table absent from the
-//   seed gives no rows); a row is returned when it meets every `column = @param`, `column = 'text'`,
-//   `column = number` condition of the statement whose column that table has (alias prefixes such as
+// - SQL text is first handed to the T-SQL parser of Microsoft.SqlServer.TransactSql.ScriptDom
+//   (TSql160Parser): a text that does not parse is refused, as SQL Server would, with an exception
+//   carrying the parser's first message. Then its statements run in order. SELECT reads the first
+//   table after FROM (a table absent from the seed gives no rows); a row is returned when it meets
+//   every `column = @param`, `column = 'text'`, `column = number` condition of the statement whose column that table has (alias prefixes such as
 //   `l.` dropped; `column = object_id(N'name')` counts as `column = 'name'`, so the procedures'
 //   parameter lists that DAL.Proc reads from syscolumns come from syscolumns rows keyed by id = name); other conditions, joins, TOP and ORDER BY are ignored. Values compare as text
 //   without case, as numbers when both sides are numbers. A select list that is only
 //   `count(...) [as] name` gives one row with that count. IF [NOT] EXISTS (SELECT ...) stmt
 //   [ELSE stmt] uses the same rule. INSERT INTO t(cols) VALUES(...) adds a row (table and columns
-//   are made when absent). UPDATE t SET col = value, ... WHERE ... and DELETE FROM t WHERE ... change
-//   the rows that meet the WHERE's conditions of the forms above, and nothing when it has none.
+//   are made when absent; a table's ID column, when the INSERT leaves it out, takes the next number
+//   after the table's largest ID, and its uniqueID column a new GUID, as identity and NEWID() defaults
+//   do; `SET @v = @@IDENTITY` gives that ID to @v for the rest of the batch). UPDATE t SET col =
+//   value, ... WHERE ... and DELETE FROM t WHERE ... change the rows that meet the WHERE's
+//   conditions of the forms above, and nothing when it has none.
 //   CREATE, ALTER, DECLARE, DROP, EXEC and the rest are only journaled. The first SELECT's rows are
 //   the result; rows affected = rows inserted/updated/deleted, else the result's row count.
 // - Stored procedure: the rows of the seed table named after it whose columns equal the input
@@ -31,6 +36,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using Microsoft.SqlServer.TransactSql.ScriptDom;
 
 namespace SqlStandIn
 {
@@ -70,6 +76,10 @@ namespace SqlStandIn
                     data = Load();
                 if (isProcedure)
                     return Procedure(commandText, parameters, out returnValue, out rowsAffected);
+                IList<ParseError> errors;
+                new TSql160Parser(true).Parse(new StringReader(commandText), out errors);
+                if (errors.Count > 0)
+                    throw new InvalidOperationException(errors[0].Message);
                 var batch = new SqlBatch(data, commandText, parameters);
                 batch.Run();
                 returnValue = 0;
@@ -235,6 +245,7 @@ namespace SqlStandIn
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private int changed;
         private bool anyChange;
+        private object identity;
 
         public SqlBatch(DataSet data, string sql, IList<StandInParameter> parameters)
         {
@@ -300,7 +311,9 @@ namespace SqlStandIn
             if ((word == "CREATE" || word == "ALTER") && (Is(i + 1, "PROC") || Is(i + 1, "PROCEDURE") || Is(i + 1, "FUNCTION") || Is(i + 1, "TRIGGER") || Is(i + 1, "VIEW")))
                 return tokens.Count;
             int end = End(i + 1, word);
-            if (execute && word == "SELECT")
+            if (execute && word == "SET" && i + 3 < end && tokens[i + 1].Kind == 'p' && Is(i + 2, "=") && Is(i + 3, "@@IDENTITY"))
+                parameters[tokens[i + 1].Text] = identity;
+            else if (execute && word == "SELECT")
             {
                 DataTable rows = Select(i, end);
                 if (Result == null)
@@ -390,7 +403,8 @@ namespace SqlStandIn
         }
 
         /// <summary>
-        /// INSERT [INTO] t [(cols)] VALUES (...)[, (...)]: adds the rows, making the table and columns when absent.
+        /// INSERT [INTO] t [(cols)] VALUES (...)[, (...)]: adds the rows, making the table and columns when absent;
+        /// a row left without ID or uniqueID gets the next ID after the table's largest (the identity) or a new GUID.
         /// </summary>
         private void Insert(int s, int e)
         {
@@ -425,6 +439,14 @@ namespace SqlStandIn
                         value = Source(parts[v].Key, parts[v].Value);
                     Store(row, columns[v], value);
                 }
+                if (table.Columns.Contains("ID") && !columns.Contains("ID", StringComparer.OrdinalIgnoreCase))
+                {
+                    decimal id;
+                    identity = table.Rows.Cast<DataRow>().Select(r => decimal.TryParse(StandInServer.Text(r["ID"]), NumberStyles.Float, CultureInfo.InvariantCulture, out id) ? id : 0).DefaultIfEmpty(0).Max() + 1;
+                    Store(row, "ID", identity);
+                }
+                if (table.Columns.Contains("uniqueID") && !columns.Contains("uniqueID", StringComparer.OrdinalIgnoreCase))
+                    Store(row, "uniqueID", Guid.NewGuid().ToString().ToUpperInvariant());
                 table.Rows.Add(row);
                 changed++;
                 k = Is(close + 1, ",") ? close + 2 : close + 1;

@@ -98,25 +98,25 @@ namespace DAL.LeoWork
             // has no bills, and then the SUMs come back NULL, not 0.
             string sql = " SELECT  l.ID worknum ,l.ONWORK ";
             // qty nets both types over the first account: 5 sold and 2 returned gives 3.
-            sql += " ,SUM(CASE WHEN atypeid = ''0000100001'' THEN qty ELSE 0 END) qty ";
+            sql += " ,SUM(CASE WHEN atypeid = '0000100001' THEN qty ELSE 0 END) qty ";
             // The inner query already negates vchtype 13 lines, so the outer minus turns returns
             // back into positive figures. A return line of qty 2 becomes -2 inside and lsthqty 2
             // outside.
-            sql += " ,SUM(CASE WHEN vchtype = 12 AND atypeid = ''0000100001'' THEN qty ELSE 0 END) lsqty ";
-            sql += " ,SUM(CASE WHEN vchtype = 13 AND atypeid = ''0000100001'' THEN -qty ELSE 0 END) lsthqty ";
-            sql += " ,SUM(CASE WHEN vchtype = 12 AND atypeid = ''0000100001'' THEN total ELSE 0 END) lstotal ";
-            sql += " ,SUM(CASE WHEN vchtype = 13 AND atypeid = ''0000100001'' THEN -discounttotal ELSE 0 END) lsthtotal ";
-            sql += " ,(SUM(CASE WHEN vchtype = 12 AND atypeid = ''0000100001'' THEN   total - discounttotal  ELSE 0 END) ";
-            sql += " + SUM(CASE WHEN vchtype = 12 AND atypeid = ''000040000390000'' THEN   total ELSE 0 END)) ";
-            sql += " - (SUM(CASE WHEN vchtype = 13 AND atypeid = ''0000100001'' THEN -(total - discounttotal) ELSE 0 END) ";
-            sql += " + SUM(CASE WHEN vchtype = 13 AND atypeid = ''000040000390000'' THEN - total ELSE 0 END)) youhuitotal ";
-            sql += " ,SUM(CASE WHEN vchtype = 12 AND atypeid = ''0000100001'' THEN discounttotal ELSE 0 ";
-            sql += " END) - SUM(CASE WHEN vchtype = 12 AND  atypeid = ''000040000390000'' THEN total ELSE 0 ";
+            sql += " ,SUM(CASE WHEN vchtype = 12 AND atypeid = '0000100001' THEN qty ELSE 0 END) lsqty ";
+            sql += " ,SUM(CASE WHEN vchtype = 13 AND atypeid = '0000100001' THEN -qty ELSE 0 END) lsthqty ";
+            sql += " ,SUM(CASE WHEN vchtype = 12 AND atypeid = '0000100001' THEN total ELSE 0 END) lstotal ";
+            sql += " ,SUM(CASE WHEN vchtype = 13 AND atypeid = '0000100001' THEN -discounttotal ELSE 0 END) lsthtotal ";
+            sql += " ,(SUM(CASE WHEN vchtype = 12 AND atypeid = '0000100001' THEN   total - discounttotal  ELSE 0 END) ";
+            sql += " + SUM(CASE WHEN vchtype = 12 AND atypeid = '000040000390000' THEN   total ELSE 0 END)) ";
+            sql += " - (SUM(CASE WHEN vchtype = 13 AND atypeid = '0000100001' THEN -(total - discounttotal) ELSE 0 END) ";
+            sql += " + SUM(CASE WHEN vchtype = 13 AND atypeid = '000040000390000' THEN - total ELSE 0 END)) youhuitotal ";
+            sql += " ,SUM(CASE WHEN vchtype = 12 AND atypeid = '0000100001' THEN discounttotal ELSE 0 ";
+            sql += " END) - SUM(CASE WHEN vchtype = 12 AND  atypeid = '000040000390000' THEN total ELSE 0 ";
             sql += " END) lsrealtotal";
-            sql += " ,SUM(CASE WHEN vchtype = 13 AND atypeid = ''0000100001'' THEN - discounttotal ELSE 0 ";
-            sql += " END) - SUM(CASE WHEN vchtype = 13 AND  atypeid = ''000040000390000'' THEN - total ELSE 0 ";
+            sql += " ,SUM(CASE WHEN vchtype = 13 AND atypeid = '0000100001' THEN - discounttotal ELSE 0 ";
+            sql += " END) - SUM(CASE WHEN vchtype = 13 AND  atypeid = '000040000390000' THEN - total ELSE 0 ";
             sql += " END) lsthrealtotal";
-            sql += " ,SUM(CASE WHEN atypeid = ''0000100001'' THEN discounttotal ELSE 0 END) - SUM(CASE  WHEN atypeid = ''000040000390000'' THEN total ELSE 0 END) total ";
+            sql += " ,SUM(CASE WHEN atypeid = '0000100001' THEN discounttotal ELSE 0 END) - SUM(CASE  WHEN atypeid = '000040000390000' THEN total ELSE 0 END) total ";
             sql += " FROM    LEOWORK l LEFT OUTER JOIN ( ";
             sql += " SELECT    vchcode ,vchtype , atypeid ,worknum ,dly.inputNo ";
             sql += " ,CASE WHEN dly.vchtype = 13 THEN -dly.qty ELSE dly.qty END qty ";
@@ -292,16 +292,16 @@ namespace DAL.LeoWork
             sql += " ( SELECT dly.atypeid , ";
             // Returns are negated, so a return reduces its account's total.
             sql += " SUM(CASE WHEN dly.vchtype = 13 THEN -dly.total ELSE dly.total END) total FROM DlyndxRetail ndx , DlyRetail dly ";
-            sql += " WHERE     dly.vchcode = ndx.vchcode AND dly.atypeid NOT IN ( ''0000100001'', ''000040000390000'' ) ND ndx.vchtype IN ( 12, 13 ) ";
+            sql += " WHERE     dly.vchcode = ndx.vchcode AND dly.atypeid NOT IN ( '0000100001', '000040000390000' ) AND ndx.vchtype IN ( 12, 13 ) ";
             sql += "  AND ndx.draft NOT IN ( 4, 5 ) AND ndx.WORKNUM = @worknum GROUP BY  WORKNUM ,atypeid UNION ALL ";
             sql += " SELECT  v.AtypeID,SUM(ISNULL(v.PayTotal,0)) AS Total FROM dbo.VIPPayFee v ,dbo.employee e ,dbo.atype a , ";
-            sql += "  dbo.fn_Atype(''N'','''+ OperatorID +''',-1) fa";
+            sql += "  dbo.fn_Atype('N',@operatorid,-1) fa";
             sql += " WHERE v.InputNo = e.etypeid AND v.AtypeID = a.atypeid AND a.atypeid = fa.atypeid AND v.InputNo = @operatorid AND v.WorkUniqueID = @workuniqueid ";
-            sql += " AND LEFT(v.atypeid, 10) IN ( ''0000100003'', ''0000100004'') GROUP BY v.AtypeID UNION ALL";
+            sql += " AND LEFT(v.atypeid, 10) IN ( '0000100003', '0000100004') GROUP BY v.AtypeID UNION ALL";
             sql += " SELECT  v.AtypeID,SUM(ISNULL(v.PayTotal,0)) AS Total FROM dbo.VipProjNdx v ,dbo.employee e ,dbo.atype a , ";
-            sql += " dbo.fn_Atype(''N'','''+ OperatorID +''',-1) fa";
+            sql += " dbo.fn_Atype('N',@operatorid,-1) fa";
             sql += " WHERE v.InputNo = e.etypeid  AND v.AtypeID = a.atypeid AND a.atypeid = fa.atypeid AND v.InputNo = @operatorid AND v.WorkUniqueID = @workuniqueid ";
-            sql += " AND LEFT(v.atypeid, 10) IN ( ''0000100003'', ''0000100004'') GROUP BY v.AtypeID ) b";
+            sql += " AND LEFT(v.atypeid, 10) IN ( '0000100003', '0000100004') GROUP BY v.AtypeID ) b";
             // Accounts missing from atype drop out through the join, and an account with no
             // activity in any source gets no row.
             sql += " WHERE   a.atypeid = b.atypeid GROUP BY a.atypeid , a.ausercode , a.afullname  ";
