@@ -1,6 +1,7 @@
 // Stand-in for the Carpa framework's hash objects (Carpa.Web.Script), written only from how this
 // project calls them: a string-keyed dictionary (keys match by case, as BillDLL's "nWork"/"nwork" pair
-// needs; a procedure's output values match without case, as their readers ask for them) with typed reads.
+// needs; a procedure's output values match without case, as their readers ask for them) with typed
+// reads.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -10,19 +10,20 @@
 //   (TSql160Parser): a text that does not parse is refused, as SQL Server would, with an exception
 //   carrying the parser's first message. Then its statements run in order. SELECT reads the first
 //   table after FROM (a table absent from the seed gives no rows); a row is returned when it meets
-//   every `column = @param`, `column = 'text'`, `column = number` condition of the statement whose column that table has (alias prefixes such as
-//   `l.` dropped; `column = object_id(N'name')` counts as `column = 'name'`, so the procedures'
-//   parameter lists that DAL.Proc reads from syscolumns come from syscolumns rows keyed by id = name); other conditions, joins, TOP and ORDER BY are ignored. Values compare as text
-//   without case, as numbers when both sides are numbers. A select list that is only
-//   `count(...) [as] name` gives one row with that count. IF [NOT] EXISTS (SELECT ...) stmt
-//   [ELSE stmt] uses the same rule. INSERT INTO t(cols) VALUES(...) adds a row (table and columns
-//   are made when absent; a table's ID column, when the INSERT leaves it out, takes the next number
-//   after the table's largest ID, and its uniqueID column a new GUID, as identity and NEWID() defaults
-//   do; `SET @v = @@IDENTITY` gives that ID to @v for the rest of the batch). UPDATE t SET col =
-//   value, ... WHERE ... and DELETE FROM t WHERE ... change the rows that meet the WHERE's
-//   conditions of the forms above, and nothing when it has none.
-//   CREATE, ALTER, DECLARE, DROP, EXEC and the rest are only journaled. The first SELECT's rows are
-//   the result; rows affected = rows inserted/updated/deleted, else the result's row count.
+//   every `column = @param`, `column = 'text'`, `column = number` condition of the statement whose
+//   column that table has (alias prefixes such as `l.` dropped; `column = object_id(N'name')` counts
+//   as `column = 'name'`, so the procedures' parameter lists that DAL.Proc reads from syscolumns come
+//   from syscolumns rows keyed by id = name); other conditions, joins, TOP and ORDER BY are ignored.
+//   Values compare as text without case, as numbers when both sides are numbers. A select list that
+//   is only `count(...) [as] name` gives one row with that count. IF [NOT] EXISTS (SELECT ...) stmt
+//   [ELSE stmt] uses the same rule. INSERT INTO t(cols) VALUES(...) adds a row (table and columns are
+//   made when absent; a table's ID column, when the INSERT leaves it out, takes the next number after
+//   the table's largest ID, and its uniqueID column a new GUID, as identity and NEWID() defaults do;
+//   `SET @v = @@IDENTITY` gives that ID to @v for the rest of the batch). UPDATE t SET col = value,
+//   ... WHERE ... and DELETE FROM t WHERE ... change the rows that meet the WHERE's conditions of the
+//   forms above, and nothing when it has none. CREATE, ALTER, DECLARE, DROP, EXEC and the rest are
+//   only journaled. The first SELECT's rows are the result; rows affected = rows
+//   inserted/updated/deleted, else the result's row count.
 // - Stored procedure: the rows of the seed table named after it whose columns equal the input
 //   parameters of the same name (same rule), without its RETURN_VALUE column; an output parameter
 //   takes the same-named column of the first such row, else keeps its value; the return value is
