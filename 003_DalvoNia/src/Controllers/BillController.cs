@@ -31,15 +31,15 @@ namespace DalvoNia.Controllers
             try
             {
                 // Any exception here, whether from parsing BillData or from saving, is reported as
-                // error 555 "json parse failed".
+                // error 555 "json parse failed:" followed by its message.
                 var billData = JavaScriptSerializer.CreateInstance().Deserialize<IHashObject>(request.BillData);
                 return ResultToJson.toJson(BillDLL.SaveBill(CurrentDB, request.SaveMode, billData), true);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 var hash = new HashObject();
                 hash["errorcode"] = 555;
-                hash["errormsg"] = "json parse failed";
+                hash["errormsg"] = "json parse failed:" + ex.Message;
                 return ResultToJson.toJson(hash, true);
             }
         }
@@ -50,15 +50,16 @@ namespace DalvoNia.Controllers
         {
             try
             {
-                // As in SaveBill, every failure, not only a parse error, comes back as error 555.
+                // As in SaveBill, every failure, not only a parse error, comes back as error 555
+                // with its message.
                 var dlyADetails = JavaScriptSerializer.CreateInstance().Deserialize<IHashObject>(request.dlyADetails);
                 return ResultToJson.toJson(BillDLL.SaveBillDlyA(CurrentDB, request.RetailVchcode, request.BakVchcode, dlyADetails), true);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 var hash = new HashObject();
                 hash["errorcode"] = 555;
-                hash["errormsg"] = "json parse failed";
+                hash["errormsg"] = "json parse failed:" + ex.Message;
                 return ResultToJson.toJson(hash, true);
             }
         }

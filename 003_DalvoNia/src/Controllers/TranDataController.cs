@@ -44,11 +44,11 @@ namespace DalvoNia.Controllers
                 }
                 return ResultToJson.toJson(item, true);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 return ResultToJson.toJson(new HashObject { 
                 ["errorcode"] = 555,
-                ["errormsg"] = "json parse failed"
+                ["errormsg"] = "json parse failed:" + ex.Message
             }, true);
             }
         }

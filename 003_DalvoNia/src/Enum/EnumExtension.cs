@@ -13,6 +13,7 @@ namespace DalvoNia.Enum
         /// 枚举缓存，用于缓存获取过的枚举
         /// </summary>
         static Dictionary<string, Dictionary<string, string>> enumCache;
+        static readonly object cacheLock = new object();
         static Dictionary<string, Dictionary<string, string>> EnumCache
         {
 
@@ -43,25 +44,28 @@ namespace DalvoNia.Enum
             {
                 var t = en.GetType();
                 var key = en.ToString();
-                if (!EnumCache.ContainsKey(t.FullName))
+                lock (cacheLock)
                 {
-                    FieldInfo[] fis = t.GetFields();
-                    var text = new Dictionary<string, string>();
-                    foreach (var f in fis)
+                    if (!EnumCache.ContainsKey(t.FullName))
                     {
-                        object[] fi = f.GetCustomAttributes(typeof(TextAttribute), false);
-                        if (fi.Length == 1)
+                        FieldInfo[] fis = t.GetFields();
+                        var text = new Dictionary<string, string>();
+                        foreach (var f in fis)
                         {
-                            string name = (fi[0] as TextAttribute).Value;
-                            text.Add(f.Name, name);
-                        }
+                            object[] fi = f.GetCustomAttributes(typeof(TextAttribute), false);
+                            if (fi.Length == 1)
+                            {
+                                string name = (fi[0] as TextAttribute).Value;
+                                text.Add(f.Name, name);
+                            }
 
+                        }
+                        EnumCache.Add(t.FullName, text);
                     }
-                    EnumCache.Add(t.FullName, text);
-                }
-                if (EnumCache[t.FullName].ContainsKey(key))
-                {
-                    return EnumCache[t.FullName][key];
+                    if (EnumCache[t.FullName].ContainsKey(key))
+                    {
+                        return EnumCache[t.FullName][key];
+                    }
                 }
 
                 return key;

@@ -213,7 +213,11 @@ namespace DalvoNia.Filters
                         for (var i = 0; i < queryStrings.Count; i++)
                         {
                             var key = queryStrings.Keys[i];
-                            paramsDict.Add(key, queryStrings[key]);
+                            // A bare value (no "key=") has a null key; like an empty key it is not signed.
+                            if (key != null)
+                            {
+                                paramsDict.Add(key, queryStrings[key]);
+                            }
                         }
 
                         var sortedParams = new SortedDictionary<string, string>(paramsDict);

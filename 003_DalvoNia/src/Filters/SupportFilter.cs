@@ -26,7 +26,8 @@ namespace DalvoNia.Filters
                         this.HandleUnauthorizedRequest(actionContext);
                     }
                 }
-            else if (actionContext.ActionDescriptor.GetCustomAttributes<System.Web.Http.AllowAnonymousAttribute>().OfType<System.Web.Http.AllowAnonymousAttribute>().Any(a => a != null))
+            else if (actionContext.ActionDescriptor.GetCustomAttributes<System.Web.Http.AllowAnonymousAttribute>().OfType<System.Web.Http.AllowAnonymousAttribute>().Any(a => a != null)
+                || actionContext.ActionDescriptor.ControllerDescriptor.GetCustomAttributes<System.Web.Http.AllowAnonymousAttribute>().Any())
                 {
                     base.OnAuthorization(actionContext);
                     return;
@@ -43,7 +44,20 @@ namespace DalvoNia.Filters
         /// <returns>如果为true，表示验证通过；反之false。</returns>
         private bool ValidateTicket(string encryptToken)
         {
-            string Defaultroles = System.Web.Security.FormsAuthentication.Decrypt(encryptToken).UserData;
+            System.Web.Security.FormsAuthenticationTicket ticket;
+            try
+            {
+                ticket = System.Web.Security.FormsAuthentication.Decrypt(encryptToken);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            if (ticket == null)
+            {
+                return false;
+            }
+            string Defaultroles = ticket.UserData;
             int index = Defaultroles.IndexOf("&");
             string guid = Defaultroles.Substring(0, index);//获取随机唯一ID
             string tokenValue = Defaultroles.Substring(index + 1);//获取值

@@ -23,13 +23,15 @@ namespace DalvoNia.Utils
         private static string Encrypt(string signStr)
         {
 
-            MD5 md5 = MD5.Create();
-
             string data = string.Concat(signStr.OrderBy(c => c));
 
             byte[] buffer = System.Text.Encoding.UTF8.GetBytes(data);
 
-            byte[] md5buffer = md5.ComputeHash(buffer);
+            byte[] md5buffer;
+            using (MD5 md5 = MD5.Create())
+            {
+                md5buffer = md5.ComputeHash(buffer);
+            }
 
             StringBuilder sb = new StringBuilder();
             foreach (var item in md5buffer)
