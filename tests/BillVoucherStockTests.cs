@@ -173,6 +173,23 @@ namespace DalvoNia.Tests
         }
 
         [Fact]
+        public void AModifiedVoucherIsSavedWithTheCustomFieldsOfItsLines()
+        {
+            long mark = host.JournalMark();
+            var bill = new
+            {
+                vchtype = 11, vchcode = 7201, billopenstate = 4, draft = 3, date = "2024-05-01", number = "XS-2024-05-01-0001", btypeid = "00001", etypeid = "00001", ktypeid = "00001",
+                inputno = "00001", guid = "6f1c7a1e-7201-4c1b-9a7e-2d3c4b5a7201", total = 25,
+                details = new object[] { new { colrowno = 1, ptypeid = "00001", qty = 2, price = 10, total = 20, dlyorder = 1, dsfdata = new { xw_dsf1 = "红" } }, new { colrowno = 2, ptypeid = "00002", qty = 1, price = 5, total = 5, dlyorder = 2 } }
+            };
+            var ret = Post("PassVchBill/SaveBill", new { billData = Host.Json(bill) });
+            Assert.Equal(0, ret.GetValue<int>("errorcode"));
+            string journal = host.JournalSince(mark);
+            Assert.Contains("PROC Z_Insertdlyndx @date=2024-05-01 @number=XS-2024-05-01-0001 @vchtype=11", journal);
+            Assert.Contains("PROC XW_BS_UpdateXwDsf @szrowid=" + S + "1 @nmodi=1 @nvchcode=7201 @nvchtype=11 @ndlyorder=" + S + "1 @xwdsf1=" + S + "红", journal);
+        }
+
+        [Fact]
         public void ApplyBillsAreListedWithTheirLinesAndStocked()
         {
             long mark = host.JournalMark();

@@ -23,12 +23,12 @@ namespace DalvoNia.Tests
         }
 
         [Fact]
-        public void DecryptOfMissingFileIsEmptyAndSplitSkipsSegmentsWithoutValue()
+        public void DecryptOfMissingFileIsEmptyAndSplitSkipsSegmentsWithoutValueAndKeepsAnEqualsSignInOne()
         {
             Assert.Equal("", EncryptHelper.Decrypt("/no/such/file.dat"));
             var parts = EncryptHelper.DecryptSplit("a=1;b;c=2=3;");
             Assert.Equal(2, parts.Count);
-            Assert.Equal("2", parts["c"]);
+            Assert.Equal("2=3", parts["c"]);
         }
     }
 }

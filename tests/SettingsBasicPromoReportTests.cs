@@ -44,6 +44,7 @@ namespace DalvoNia.Tests
             Assert.Equal(0, config.GetValue<int>("errorcode"));
             var cfg = config.GetValue<IHashObject>("config");
             Assert.Equal("00001", cfg.GetValue<string>("typeid"));
+            Assert.Equal("零售客户", cfg.GetValue<string>("typename"));
             Assert.Equal("0.8", cfg.GetValue<string>("lowlimitdiscount"));
             Assert.Contains("PROC p_hh_GetRetailConfig @cmode=0 @szRETAILTYPEID=00001 @OperatorID=00001", host.JournalSince(mark));
             Assert.Equal(new[] { "qtydigit", "pricedigit" }, Rows(Get("Manage/GetDitDefFomat"), "lists").Select(r => r.GetValue<string>("DitDefName")));

@@ -1,4 +1,9 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Carpa.Web.Ajax;
 using Carpa.Web.Script;
+using DAL.Utils;
+using DLL.VipCard;
 using Xunit;
 
 namespace DalvoNia.Tests
@@ -82,7 +87,25 @@ namespace DalvoNia.Tests
             Assert.Contains("@CardID=1 @DealIntegral=200 @draft=3", journal);
             Assert.Contains("@Summary=V001号会员卡，200积分兑换商品。", journal);
             Assert.Contains("PROC Z_CreateDly @nVchcode=9001", journal);
+            string line = "{\"ptypeid\":\"P002\",\"qty\":1,\"urate\":1,\"integral_deal\":200}";
+            journal = Saved("SaveDealIntegral", Exchange("1", "V001").Replace(line, string.Join(",", Enumerable.Repeat(line, 51))), out ret);
+            Assert.Equal(0, ret.GetValue<int>("errorcode"));
+            Assert.Equal(2, Regex.Matches(journal, "PROC Z_InsertBakdly").Count);
+            Assert.Contains("PROC Z_InsertBakdly @szRowId=ǒǜ51 ", journal);
             Assert.Contains("PROC P_HH_IntegralReckon @vchcode=77 @vchtype=12", Saved("ModifyIntegralReckon", "{\"vchcode\":77,\"vchtype\":12}", out ret));
+        }
+
+        [Fact]
+        public void AnExchangeWhoseHeaderIsNotCreatedSavesNoLines()
+        {
+            using (var db = new GraspDBHelper("POSDB"))
+            {
+                db.ExecuteNonQuerySQL("DELETE FROM Z_Insertdlyndx WHERE VchType = 139");
+                db.ExecuteNonQuerySQL("INSERT INTO Z_Insertdlyndx(VchType, RETURN_VALUE) VALUES(139, 0)");
+            }
+            var ret = IntegrationChangePtypeBLL.SaveDraftData("POSDB", 3, "", JavaScriptSerializer.CreateInstance().Deserialize<IHashObject>(Exchange("1", "V001")));
+            Assert.Equal(5, ret.GetValue<int>("errorcode"));
+            Assert.False(ret.ContainsKey("backvchcode"));
         }
 
         private static string Exchange(string cardid, string cardno)
@@ -103,6 +126,9 @@ namespace DalvoNia.Tests
             Assert.Equal(0, ret.GetValue<int>("errorcode"));
             Assert.Contains("PROC P_HH_UseXJJ @BillNumber=LS-VIP-0001 @XJJNo='Q0001' @PayTotal=100", journal);
             Assert.Contains("@XJJPayTotal=20 @XJJMenId=1 @XJJCardId=1", journal);
+            journal = Saved("UseXjj", "{\"number\":\"LS-VIP-0001\",\"menid\":1,\"savecardid\":1,\"payTotal\":100,\"xjjdata\":\"\"}", out ret);
+            Assert.Equal("购物券不存在或已使用！", ret.GetValue<string>("errormsg"));
+            Assert.DoesNotContain("P_HH_UseXJJ", journal);
         }
 
         [Fact]

@@ -92,6 +92,11 @@ namespace DAL
             {
                 connectionString = DBHelper.BuildConnectionString(sLocalServer, sLocalCatalog, sUserName, sPwd, 30);
             }
+            // A user ID left empty gives no connection string, so there is nothing to open.
+            if (connectionString == string.Empty)
+            {
+                return false;
+            }
 
             // Only SqlException is caught; any other failure, such as a malformed connection
             // string, propagates to the caller.
@@ -173,9 +178,9 @@ namespace DAL
             try
             {
                 Server server = new Server();
-                // The result is the server name and instance name joined by four literal slashes.
-                // On error an empty string is returned.
-                serverName = server.Name + "////" + server.InstanceName;
+                // The result is the server name and instance name joined by a backslash. On error an
+                // empty string is returned.
+                serverName = server.Name + "\\" + server.InstanceName;
                 return serverName;
             }
             catch (Exception)

@@ -94,8 +94,8 @@ namespace DAL
         }
 
         /// <summary>
-        /// Splits "key=value;" pairs into a dictionary. Segments without '=' are skipped, and text
-        /// after a second '=' in a value is dropped.
+        /// Splits "key=value;" pairs into a dictionary. Segments without '=' are skipped, and a value
+        /// keeps any further '='.
         /// </summary>
         static public Dictionary<string, string> DecryptSplit(string connectionString)
         {
@@ -103,7 +103,7 @@ namespace DAL
             var propertyArray = connectionString.Split(';');
             foreach (var p in propertyArray)
             {
-                var resKV = p.Split('=');
+                var resKV = p.Split(new[] { '=' }, 2);
                 if (resKV != null && resKV.Length > 1)
                 {
                     // Add throws on a repeated key, and keys keep their original case.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Carpa.Web.Script;
 using System.Data;
@@ -127,9 +128,9 @@ namespace DAL
                 }
                 BindParam(dbHelper, procDictionary, param);
                 // The cache entry is stored only after binding succeeds, so a failed first run
-                // re-reads the parameter list next time; it is a static, unlocked dictionary
-                // shared by every instance, and a second Add for the same name throws.
-                procStructCache.Add(Name, procDictionary);
+                // re-reads the parameter list next time; it is a static concurrent dictionary
+                // shared by every instance, and when two first runs meet, the later entry stays.
+                procStructCache[Name] = procDictionary;
             }
         }
 
@@ -175,7 +176,7 @@ namespace DAL
         }
 
         // 存储过程参数细节的缓存：<存储过程名称，<参数名称，参数细节>>
-        private static Dictionary<string, Dictionary<string, TargetParam>> procStructCache = new Dictionary<string, Dictionary<string, TargetParam>>();
+        private static ConcurrentDictionary<string, Dictionary<string, TargetParam>> procStructCache = new ConcurrentDictionary<string, Dictionary<string, TargetParam>>();
 
         /// <summary>
         /// 绑定存储过程参数，并执行对参数的类型转换。
@@ -266,11 +267,10 @@ namespace DAL
                 case "money":
                     return typeof(decimal);
 
-                case "int":
-                // bit and bigint both map to int, so a bigint value beyond the int range makes
-                // Convert.ChangeType throw OverflowException.
-                case "bit":
                 case "bigint":
+                    return typeof(long);
+                case "int":
+                case "bit":
                 case "smallint":
                     return typeof(int);
                 case "char":

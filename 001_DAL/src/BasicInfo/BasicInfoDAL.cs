@@ -149,11 +149,11 @@ namespace DAL.BasicInfo
         {
             using (GraspDBHelper db = new GraspDBHelper(dbName))
             {
-                // The inner query takes the first pageAllCoount rows by ascending PTypeId, and the
-                // outer query keeps the last limit of those by taking the top in reverse order.
+                // The inner query takes the first pageAllCoount rows by ascending PTypeId and Ordid,
+                // and the outer query keeps the last limit of those by taking the top in reverse order.
                 // With a total of 250, page 2 and 100 rows per page, the inner query keeps 50 rows
                 // and the outer query returns those 50.
-                string sql = string.Format("SELECT TOP {0} * FROM (SELECT TOP {1} * FROM xw_PtypeUnit WHERE  PTypeId IN (SELECT ptypeid FROM ptype WHERE updatetag > @updatetag ) ORDER BY PTypeId asc ) a ORDER BY PTypeId desc,Ordid desc", limit, pageAllCoount);
+                string sql = string.Format("SELECT TOP {0} * FROM (SELECT TOP {1} * FROM xw_PtypeUnit WHERE  PTypeId IN (SELECT ptypeid FROM ptype WHERE updatetag > @updatetag ) ORDER BY PTypeId asc,Ordid asc ) a ORDER BY PTypeId desc,Ordid desc", limit, pageAllCoount);
                 db.AddParameter("@updatetag", nUpdateTag);
                 return db.ExecuteDataTable(sql);
             }
@@ -183,8 +183,8 @@ namespace DAL.BasicInfo
             using (GraspDBHelper db = new GraspDBHelper(dbName))
             {
                 // Uses the same reverse-TOP paging as the unit query, with UnitID and Ordid added
-                // to the outer order so rows sharing a PTypeId come back in a fixed order.
-                string sql = string.Format("SELECT TOP {0} * FROM (SELECT TOP {1} * FROM xw_PtypeBarCode WHERE PTypeId IN (SELECT ptypeid FROM ptype WHERE updatetag > @updatetag ) ORDER BY PTypeId asc ) a ORDER BY PTypeId desc,UnitID desc,Ordid desc", limit, pageAllCoount);
+                // to both orders so rows sharing a PTypeId come back in a fixed order.
+                string sql = string.Format("SELECT TOP {0} * FROM (SELECT TOP {1} * FROM xw_PtypeBarCode WHERE PTypeId IN (SELECT ptypeid FROM ptype WHERE updatetag > @updatetag ) ORDER BY PTypeId asc,UnitID asc,Ordid asc ) a ORDER BY PTypeId desc,UnitID desc,Ordid desc", limit, pageAllCoount);
                 db.AddParameter("@updatetag", nUpdateTag);
                 return db.ExecuteDataTable(sql);
             }

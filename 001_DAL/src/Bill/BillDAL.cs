@@ -839,9 +839,8 @@ namespace DAL.Bill
                     // handzerocost is built with the same separator as the other columns. It goes
                     // into saveHas, but it is not passed as a procedure parameter.
                     handzerocost = handzerocost + strspSplit + obj.GetValue<string>("handzerocost");
-                    // inputcostprice values are joined with no separator, unlike the other
-                    // columns.
-                    inputcostprice = inputcostprice + obj.GetValue<string>("inputcostprice", string.Empty);
+                    // inputcostprice is built the same way, and is not passed either.
+                    inputcostprice = inputcostprice + strspSplit + obj.GetValue<string>("inputcostprice", string.Empty);
                     spcostmode.Append(strspSplit + obj.GetValue<string>("costmode"));
                     spunit.Append(strspSplit + obj.GetValue<string>("unit"));
                     sporderCode.Append(strspSplit + obj.GetValue<string>("ordercode"));
@@ -1102,12 +1101,37 @@ namespace DAL.Bill
                     helper.AddParameter("@otherTotal", saveHas.GetValue<string>("othertotal"));
                     helper.AddParameter("@backqty", saveHas.GetValue<string>("backqty"));
                     // The procedure's output parameters replace Retvalue, and its return code is
-                    // added under "retrunValue". Callers read that misspelled key.
+                    // added under "retrunValue". Callers read that misspelled key of the last batch.
                     int retValue = helper.ExecuteOutputParameterProcedureAndReturnValue("Z_InsertBakdly", out Retvalue);
 
                     Retvalue["retrunValue"] = retValue;
 
-                    return Retvalue;
+                    // A refused batch, or the last one, ends the save with its outputs. Otherwise the
+                    // next batch starts empty after the rows saved so far.
+                    if (retValue < 0 || addnumber + spLastCount * maxnumber >= details.Count)
+                    {
+                        return Retvalue;
+                    }
+                    spLastCount++;
+                    addnumber = 0;
+                    handzerocost = string.Empty;
+                    inputcostprice = string.Empty;
+                    foreach (StringBuilder column in new[] { sprowid, spcolrowno, spatypeid, spbtypeid, spetypeid,
+                        spktypeid, spktype2id, spkwtypeid, spptypeid, spunit, sptaxprice, sptaxtotal, spprice,
+                        sptotal, spcomment, spdate, spusedtype, spperiod, sptax_total, sptax, spdiscounttotal,
+                        spassqty, spassprice, spassdiscountprice, spasstaxprice, spunitrates, spcostmode, spqty,
+                        sporderCode, sporderdlycode, spordervchtype, spgoodsbatchid, spbarcode, spinvocetotal,
+                        spprojectid, spusefulenddate, spjhdate, spretailprice, sphandzerocost, spdiscountprice,
+                        spdiscount, spcosttotal, spcostprice, spgoodsorderid, spblockno, sppstatus, spvipcardid,
+                        sppromovchcode, sppdummycode, spprodate, sppromotype, spfeetotal, spstufftotal, spmentotal,
+                        sppreduretotal, spinprice, spintotal, spsideqty, sppgmancode, spsnmancode, sppgholqty,
+                        sppgholinqty, spdlyorder, sporderuniqueid, rationqty, menid, istypeid, tmpdlyorder,
+                        typestate, yearperiod, invocetotal, upnumber, dlyorder, kwmancode, acceptqty, acceptpgholqty,
+                        accepgholinqty, acceptsideqty, uniqueid, assacceptqty, sltypeid, sltypeid2, prodprice,
+                        othertotal, backqty, olddlyorder, forceover })
+                    {
+                        column.Clear();
+                    }
                 }
                                 
                 #endregion                          
@@ -1376,9 +1400,8 @@ namespace DAL.Bill
 
                 for (int i = 0; i < atypeList.Count; i++)
                 {
-                    // The row id is the zero-based index followed by the character "1", not the
-                    // index plus one. For example, i=0 gives "01" and i=2 gives "21".
-                    saveHash["szRowId"] = saveHash["szRowId"]?.ToString() + sp + i.ToString() + 1.ToString();
+                    // Row ids number the rows from 1.
+                    saveHash["szRowId"] = saveHash["szRowId"]?.ToString() + sp + (i + 1).ToString();
                     // Column row numbers are empty segments, one per row.
                     saveHash["ColRowNo"] = saveHash["ColRowNo"]?.ToString() + sp;
                     // object += string concatenates strings, so the column grows like the ones

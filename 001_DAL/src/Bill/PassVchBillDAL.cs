@@ -46,8 +46,8 @@ namespace DAL.Bill
             Proc procObject = null;
             IHashObject icloneBillModel = billModel.Clone();
             int vchType = billModel.GetValue<int>("vchtype", 0);
-            // Outside modify mode (state 4), and for the listed types even in modify mode, the
-            // header is saved through a procedure. Type 147 uses the apply-index procedure.
+            // The header is saved through a procedure, in modify mode (state 4) too: CreateDly then
+            // moves the old bill onto the new code. Type 147 uses the apply-index procedure.
             if (billModel.GetValue<int>("billopenstate", 0) != 4 || vchType == 912 || vchType == 913 || vchType == 914 || vchType == 915 || vchType == 916 || vchType == 917 || vchType == 918 || vchType == 7 || vchType == 8 || vchType == 147 || vchType == 184 || vchType == 163 || vchType == 164 || vchType == 165 || vchType == 166)
             {
                 if (vchType == 147)
@@ -58,6 +58,10 @@ namespace DAL.Bill
                 {
                     procObject = new BillIndexProc();
                 }
+            }
+            else
+            {
+                procObject = new BillIndexProc();
             }
 
             procObject.Run(dbHelper, icloneBillModel);
@@ -314,9 +318,7 @@ namespace DAL.Bill
                     sznbtypeid.Append(separator + d.GetValue<string>("menid"));
                     sntotal.Append(separator + d.GetValue<string>("rationqty"));
                     szusefuldate.Append(separator + d.GetValue<string>("handzerocost"));
-                    // This value is appended without a leading separator, unlike every other
-                    // column.
-                    sidtotal.Append(d.GetValue<string>("inputcostprice", string.Empty));
+                    sidtotal.Append(separator + d.GetValue<string>("inputcostprice", string.Empty));
                     szncrpcode.Append(separator + d.GetValue<string>("istypeid",string.Empty));
                     tmpdlyorder.Append(separator + d.GetValue<string>("tmpdlyorder",string.Empty));
                     typestate.Append(separator + d.GetValue<string>("typestate",string.Empty));
@@ -364,8 +366,8 @@ namespace DAL.Bill
 
                 Proc InsertDetailProc = null;
 
-                // Picks the detail procedure with the same type test as SaveDlyndx. Type 147 uses
-                // the apply-detail procedure and every other type the bill-detail procedure.
+                // Picks the detail procedure as SaveDlyndx does. Type 147 uses the apply-detail
+                // procedure and every other type the bill-detail procedure.
                 if (billOpenState != 4 || vchtype == 912 || vchtype == 913 || vchtype == 914 || vchtype == 915 || vchtype == 916 || vchtype == 917 || vchtype == 918 || vchtype == 7 || vchtype == 8 || vchtype == 147 || vchtype == 184 || vchtype == 163 || vchtype == 164 || vchtype == 165 || vchtype == 166)
                 {
                     if (vchtype == 147)
@@ -376,6 +378,10 @@ namespace DAL.Bill
                     {
                         InsertDetailProc = new InsertBillDetailProc();
                     }
+                }
+                else
+                {
+                    InsertDetailProc = new InsertBillDetailProc();
                 }
 
                 IHashObject data = new HashObject();
@@ -809,9 +815,11 @@ namespace DAL.Bill
             sxw_dsf9 = new StringBuilder();
             sxw_dsf10 = new StringBuilder();
             
-            foreach (IHashObject d in details)
+            // Only rows with dsfdata are sent, so the batches are counted over those rows.
+            List<IHashObject> dsfRows = details.Cast<IHashObject>().Where(r => r.GetValue<IHashObject>("dsfdata", new HashObject()).Count > 0).ToList();
+            foreach (IHashObject d in dsfRows)
             {
-                if (currentRow < saveMaxRow && currentRow + (loopSave * saveMaxRow) < details.Count)
+                if (currentRow < saveMaxRow && currentRow + (loopSave * saveMaxRow) < dsfRows.Count)
                 {
                     dsfData = d.GetValue<IHashObject>("dsfdata");
 
@@ -870,7 +878,7 @@ namespace DAL.Bill
                     sxw_dsf10.Append(separator + dsfData.GetValue<string>("xw_dsf10", string.Empty));
 
                     currentRow++;
-                    if (currentRow + (loopSave * saveMaxRow) < details.Count && currentRow < saveMaxRow)
+                    if (currentRow + (loopSave * saveMaxRow) < dsfRows.Count && currentRow < saveMaxRow)
                     {
                         continue;
                     }

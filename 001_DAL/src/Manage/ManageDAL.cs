@@ -81,7 +81,7 @@ namespace DAL.Manage
                 dbHelper.AddParameter("@szRETAILTYPEID", retailTypeid);
                 dbHelper.AddParameter("@OperatorID", operatoID);
                 dbHelper.AddOutputParameter("@szTypeid", typeid);
-                dbHelper.AddOutputParameter("@szTypeName ", typeName);
+                dbHelper.AddOutputParameter("@szTypeName", typeName);
                 dbHelper.AddOutputParameter("@szLowLimitDiscount", lowLimitDiscount);
                 return dbHelper.ExecuteProcedureOutPutValue("p_hh_GetRetailConfig");
             }

@@ -1054,6 +1054,11 @@ namespace DAL.VipCard
                     paramNames.Add(paramName);
                     dbHelper.AddParameter(paramName, item);
                 }
+                // With no number left there is nothing to look up, and "IN ()" would not parse.
+                if (paramNames.Count == 0)
+                {
+                    return new DataTable();
+                }
 
                 // Only vouchers that are not deleted (del), not voided (zf) and not used are
                 // returned.

@@ -414,8 +414,8 @@ namespace DLL.BasicInfo
             {
                 string cusModeSql = "";
                 // cusMode 1 keeps only leaf rows (psonnum 0). Mode 2 also restricts them to the
-                // parent sztypeid, with single quotes doubled so the value stays inside the SQL
-                // literal. Mode 3 keeps only parent rows at the given level. Any other value adds
+                // parent sztypeid (like, so the wildcard "%" keeps every parent), with single
+                // quotes doubled so the value stays inside the SQL literal. Mode 3 keeps only parent rows at the given level. Any other value adds
                 // no condition.
                 if (cusMode == 1)
                 {
@@ -423,7 +423,7 @@ namespace DLL.BasicInfo
                 }
                 if (cusMode == 2)
                 {
-                    cusModeSql = " and P.psonnum = 0 and P.ParId = '" + (sztypeid ?? string.Empty).Replace("'", "''") + "' ";
+                    cusModeSql = " and P.psonnum = 0 and P.ParId like '" + (sztypeid ?? string.Empty).Replace("'", "''") + "' ";
                 }
                 if (cusMode == 3)
                 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Carpa.Web.Script;
 using DAL.Bill;
 
@@ -551,10 +552,12 @@ namespace DLL.Bill
             alPar.Add("szBTypeID", aBillData["fbtypeid"]);
             alPar.Add("szKTypeID", "");
             alPar.Add("szETypeID", aBillData["operatorid"]);
-            // The draft call's "ret" is read into nRet but not checked, so the vchcode is returned
-            // whatever the draft step reported.
-            aDAL.CreateDraftDly(dbname, alPar);
-            int nRet = alPar.GetValue<int>("ret");
+            // The draft call answers a new map; its "ret" below 0 means the draft was not made.
+            int nRet = aDAL.CreateDraftDly(dbname, alPar).GetValue<int>("ret");
+            if (nRet < 0)
+            {
+                throw new Exception("生成草稿错误" + nRet.ToString());
+            }
             return retVchcode;
         }
 
@@ -581,9 +584,9 @@ namespace DLL.Bill
 
                 if (result != null && result.Rows.Count > 0 && !string.IsNullOrEmpty(number))
                 {
-                    // The number is put straight into a DataTable filter expression, so a quote or
-                    // a wildcard character in it changes how the filter is parsed.
-                    result = DLL.Utils.Helpers.ToDataTable(result.Select($"number like '%{number}%'"));
+                    // In the DataTable filter expression a quote is doubled and a wildcard or bracket
+                    // is put in brackets, so they match as plain characters.
+                    result = DLL.Utils.Helpers.ToDataTable(result.Select($"number like '%{Regex.Replace(number, @"[\[\]*%]", "[$0]").Replace("'", "''")}%'"));
                 }
 
                 // Page -1 (the default) returns the full list unpaged.
@@ -785,7 +788,7 @@ namespace DLL.Bill
                 var row = billDAL.GetRetailVch(dbName, param);
                 if (row != null && row.Rows.Count > 0 && !string.IsNullOrEmpty(number))
                 {
-                    row = DLL.Utils.Helpers.ToDataTable(row.Select($"number like '%{number}%'"));
+                    row = DLL.Utils.Helpers.ToDataTable(row.Select($"number like '%{Regex.Replace(number, @"[\[\]*%]", "[$0]").Replace("'", "''")}%'"));
                 }
                 ret["lists"] = row;
                 ret["errorcode"] = 0;
@@ -839,9 +842,7 @@ namespace DLL.Bill
             }
             catch (Exception e)
             {
-                // On an exception, errorcode stays 0 and only errormsg carries the failure, so
-                // callers must also check errormsg.
-                ret["errorcode"] = 0;
+                ret["errorcode"] = 500;
                 ret["errormsg"] = e.Message.ToString();
                 return ret;
             }
@@ -863,8 +864,7 @@ namespace DLL.Bill
             }
             catch (Exception e)
             {
-                // As in HaveHangUpBill, a failure still reports errorcode 0.
-                ret["errorcode"] = 0;
+                ret["errorcode"] = 500;
                 ret["errormsg"] = e.Message.ToString();
                 return ret;
             }

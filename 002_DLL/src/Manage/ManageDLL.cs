@@ -133,10 +133,9 @@ namespace DLL.Manage
             ret[Numeric.ERROR_MSG] = "";
             IHashObject cfgHo = new HashObject();
             // Reading htable throws KeyNotFoundException if a key is missing, and that happens
-            // outside the try. The "szTypeName " key includes a trailing space and must match the
-            // DAL's key exactly.
+            // outside the try.
             cfgHo["typeid"] = htable["szTypeid"].ToString();
-            cfgHo["typename"] = htable["szTypeName "].ToString();
+            cfgHo["typename"] = htable["szTypeName"].ToString();
             cfgHo["lowlimitdiscount"] = htable["szLowLimitDiscount"].ToString();
             ret["config"] = cfgHo;
             return ret;

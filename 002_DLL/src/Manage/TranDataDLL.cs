@@ -134,7 +134,7 @@ namespace DLL.Manage
                     var retchkinfo = StockCheckDLL.SaveCheckData(dbName, checkInfo, checkData, false);
                     // A stock-count failure does not abort the upload and does not set errorcode.
                     // It only adds stockcheckvalue and errormsg, and errorcode is then set to 0
-                    // below unless a later step fails.
+                    // below, keeping that errormsg, unless a later step fails.
                     if (retchkinfo.GetValue<int>("errorcode") != 0)
                     {
                         returnValue["stockcheckvalue"] = retchkinfo.GetValue<int>("errorcode");
@@ -164,7 +164,7 @@ namespace DLL.Manage
                 #endregion
                 
                 returnValue["errorcode"] = 0;
-                returnValue["errormsg"] = "";
+                returnValue["errormsg"] = returnValue.GetValue<string>("errormsg", "");
                  
                 return returnValue;
             }

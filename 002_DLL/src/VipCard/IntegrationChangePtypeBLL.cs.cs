@@ -421,7 +421,13 @@ namespace DLL.VipCard
                     returnValue["errorcode"] = 0;
                     returnValue["errormsg"] = "";
                 }
-                // SaveBakdly runs with the code CreateDlyNdx returned, including 0.
+                else
+                {
+                    returnValue["errorcode"] = 5;
+                    returnValue["errormsg"] = "保存单据失败！";
+                    return returnValue;
+                }
+                // SaveBakdly runs with the code CreateDlyNdx returned.
                 billData["vchcode"] = bakvchcode;
                 IHashObject Outparam = billDal.SaveBakdly(dbName, billData, 0, 0);//保存备份单据 
                 // Only -999 counts as failure. "retrunValue" is the key the DAL result uses.

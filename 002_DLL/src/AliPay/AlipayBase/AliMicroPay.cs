@@ -93,11 +93,12 @@ namespace DLL.Alipay.AlipayBase
                         AlipayTradeQueryResponse looprsp = LoopQuery(JsonMapper.ToJson(searchparam));
                         if (looprsp != null)
                         {
-                            if (looprsp.Code == AlipayResultCode.SUCCESS)   //处理中,查询交易成功
+                            if (looprsp.Code == AlipayResultCode.SUCCESS && (looprsp.TradeStatus == AlipayTradeStatus.SUCCES || looprsp.TradeStatus == AlipayTradeStatus.FINISHED))   //处理中,查询交易成功
                             {
-                                // CancleCode is set only when LoopQuery gave up and cancelled the
-                                // trade. A successful cancel therefore means the payment did not
-                                // stand.
+                                // Only a paid trade gets here; a closed or still unpaid one is
+                                // decided by its status below. CancleCode is set only when
+                                // LoopQuery gave up and cancelled the trade, so a successful
+                                // cancel means the payment did not stand.
                                 if (looprsp.CancleCode == AlipayResultCode.SUCCESS)      //交易成功后，退货退款成功
                                 {
                                     response.result = false;
