@@ -178,8 +178,8 @@ namespace DAL
             try
             {
                 Server server = new Server();
-                // The result is the server name and instance name joined by a backslash. On error an
-                // empty string is returned.
+                // The result is the server name and instance name joined by a backslash. On
+                // error an empty string is returned.
                 serverName = server.Name + "\\" + server.InstanceName;
                 return serverName;
             }

@@ -94,8 +94,8 @@ namespace DAL
         }
 
         /// <summary>
-        /// Splits "key=value;" pairs into a dictionary. Segments without '=' are skipped, and a value
-        /// keeps any further '='.
+        /// Splits "key=value;" pairs into a dictionary. Segments without '=' are skipped, and a
+        /// value keeps any further '='.
         /// </summary>
         static public Dictionary<string, string> DecryptSplit(string connectionString)
         {

@@ -149,8 +149,9 @@ namespace DAL.BasicInfo
         {
             using (GraspDBHelper db = new GraspDBHelper(dbName))
             {
-                // The inner query takes the first pageAllCoount rows by ascending PTypeId and Ordid,
-                // and the outer query keeps the last limit of those by taking the top in reverse order.
+                // The inner query takes the first pageAllCoount rows by ascending PTypeId and
+                // Ordid, and the outer query keeps the last limit of those by taking the top in
+                // reverse order.
                 // With a total of 250, page 2 and 100 rows per page, the inner query keeps 50 rows
                 // and the outer query returns those 50.
                 string sql = string.Format("SELECT TOP {0} * FROM (SELECT TOP {1} * FROM xw_PtypeUnit WHERE  PTypeId IN (SELECT ptypeid FROM ptype WHERE updatetag > @updatetag ) ORDER BY PTypeId asc,Ordid asc ) a ORDER BY PTypeId desc,Ordid desc", limit, pageAllCoount);

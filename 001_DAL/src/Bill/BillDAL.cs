@@ -1101,13 +1101,14 @@ namespace DAL.Bill
                     helper.AddParameter("@otherTotal", saveHas.GetValue<string>("othertotal"));
                     helper.AddParameter("@backqty", saveHas.GetValue<string>("backqty"));
                     // The procedure's output parameters replace Retvalue, and its return code is
-                    // added under "retrunValue". Callers read that misspelled key of the last batch.
+                    // added under "retrunValue". Callers read that misspelled key of the last
+                    // batch.
                     int retValue = helper.ExecuteOutputParameterProcedureAndReturnValue("Z_InsertBakdly", out Retvalue);
 
                     Retvalue["retrunValue"] = retValue;
 
-                    // A refused batch, or the last one, ends the save with its outputs. Otherwise the
-                    // next batch starts empty after the rows saved so far.
+                    // A refused batch, or the last one, ends the save with its outputs. Otherwise
+                    // the next batch starts empty after the rows saved so far.
                     if (retValue < 0 || addnumber + spLastCount * maxnumber >= details.Count)
                     {
                         return Retvalue;

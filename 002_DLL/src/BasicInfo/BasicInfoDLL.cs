@@ -415,8 +415,8 @@ namespace DLL.BasicInfo
                 string cusModeSql = "";
                 // cusMode 1 keeps only leaf rows (psonnum 0). Mode 2 also restricts them to the
                 // parent sztypeid (like, so the wildcard "%" keeps every parent), with single
-                // quotes doubled so the value stays inside the SQL literal. Mode 3 keeps only parent rows at the given level. Any other value adds
-                // no condition.
+                // quotes doubled so the value stays inside the SQL literal. Mode 3 keeps only
+                // parent rows at the given level. Any other value adds no condition.
                 if (cusMode == 1)
                 {
                     cusModeSql = " and P.psonnum = 0 ";

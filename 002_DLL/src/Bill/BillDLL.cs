@@ -584,8 +584,8 @@ namespace DLL.Bill
 
                 if (result != null && result.Rows.Count > 0 && !string.IsNullOrEmpty(number))
                 {
-                    // In the DataTable filter expression a quote is doubled and a wildcard or bracket
-                    // is put in brackets, so they match as plain characters.
+                    // In the DataTable filter expression a quote is doubled and a wildcard or
+                    // bracket is put in brackets, so they match as plain characters.
                     result = DLL.Utils.Helpers.ToDataTable(result.Select($"number like '%{Regex.Replace(number, @"[\[\]*%]", "[$0]").Replace("'", "''")}%'"));
                 }
 

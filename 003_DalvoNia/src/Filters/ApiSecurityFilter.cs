@@ -213,7 +213,8 @@ namespace DalvoNia.Filters
                         for (var i = 0; i < queryStrings.Count; i++)
                         {
                             var key = queryStrings.Keys[i];
-                            // A bare value (no "key=") has a null key; like an empty key it is not signed.
+                            // A bare value (no "key=") has a null key; like an empty key it is
+                            // not signed.
                             if (key != null)
                             {
                                 paramsDict.Add(key, queryStrings[key]);

@@ -95,10 +95,8 @@ namespace DLL.Alipay.AlipayBase
                         {
                             if (looprsp.Code == AlipayResultCode.SUCCESS && (looprsp.TradeStatus == AlipayTradeStatus.SUCCES || looprsp.TradeStatus == AlipayTradeStatus.FINISHED))   //处理中,查询交易成功
                             {
-                                // Only a paid trade gets here; a closed or still unpaid one is
-                                // decided by its status below. CancleCode is set only when
-                                // LoopQuery gave up and cancelled the trade, so a successful
-                                // cancel means the payment did not stand.
+                                // Only a trade the query found paid gets here; a closed or still
+                                // unpaid one is decided by its status below.
                                 if (looprsp.CancleCode == AlipayResultCode.SUCCESS)      //交易成功后，退货退款成功
                                 {
                                     response.result = false;
