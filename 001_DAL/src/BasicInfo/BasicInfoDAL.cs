@@ -55,7 +55,7 @@ namespace DAL.BasicInfo
             // a table name made of the same characters.
             if (!IsSafeIdentifier(cMOde))
                 return new DataTable();
-            using (GraspDBHelper errorDB = new GraspDBHelper(dbName))
+            using (GraspDBHelper db = new GraspDBHelper(dbName))
             {
                 string sql = "";
                 if (cMOde != "MD")
@@ -81,16 +81,16 @@ namespace DAL.BasicInfo
                         // example, pageAllCount 300 and limit 100 keep the 300 newest ids and
                         // return the 100 oldest of them.
                         sql = string.Format("select top {0} * from {1} where 1 = 1 and updatetag > @updatetag and {2}typeid in (select top {3} {2}typeid from {1} where updatetag > @updatetag order by {2}rec desc) order by {2}rec asc", limit, typeName, cMOde, pageAllCount);
-                        errorDB.AddParameter("@updatetag", nUpdateTag);
+                        db.AddParameter("@updatetag", nUpdateTag);
                     }
                 }
                 else
                 {
                     sql = "select * from meninfo where 1 = 1 and updatetag > @updatetag";
-                    errorDB.AddParameter("@updatetag", nUpdateTag);
+                    db.AddParameter("@updatetag", nUpdateTag);
                 }
 
-                return errorDB.ExecuteDataTable(sql);
+                return db.ExecuteDataTable(sql);
             }
         }
 
@@ -128,11 +128,11 @@ namespace DAL.BasicInfo
             // name both give 0.
             if (!IsSafeIdentifier(typeName))
                 return 0;
-            using (GraspDBHelper errorDB = new GraspDBHelper(dbName))
+            using (GraspDBHelper db = new GraspDBHelper(dbName))
             {
                 string sql = string.Format("select count(1) totalcount from {0} where 1 = 1 and updatetag > @updatetag",typeName);
-                errorDB.AddParameter("@updatetag", nUpdateTag);
-                DataRow dr = errorDB.ExecuteFirstRowSQL(sql);
+                db.AddParameter("@updatetag", nUpdateTag);
+                DataRow dr = db.ExecuteFirstRowSQL(sql);
                 if (dr == null)
                     return 0;
                 // COUNT always returns one row, so the null check guards only against the helper
@@ -266,16 +266,16 @@ namespace DAL.BasicInfo
         /// </summary>
         public DataTable GetBasicData(string dbName, string cMOde, string nUpdateTag, string etypeid, out int resultValue)
         {
-            using (GraspDBHelper errorDB = new GraspDBHelper(dbName))
+            using (GraspDBHelper db = new GraspDBHelper(dbName))
             {
-                errorDB.AddParameter("@cMode", cMOde);
-                errorDB.AddParameter("@nUpdateTag", nUpdateTag);
-                errorDB.AddParameter("@EtypeID", etypeid);
-                errorDB.AddParameter("@beginRec", 0);
-                errorDB.AddParameter("@endRec", 0);
+                db.AddParameter("@cMode", cMOde);
+                db.AddParameter("@nUpdateTag", nUpdateTag);
+                db.AddParameter("@EtypeID", etypeid);
+                db.AddParameter("@beginRec", 0);
+                db.AddParameter("@endRec", 0);
                 // resultValue is assigned only by the helper call, because the out parameter has
                 // to be set on every path through this method.
-                return errorDB.ExecuteProcedureReturnValueAndResult("xw_GetBasicdata", out resultValue);
+                return db.ExecuteProcedureReturnValueAndResult("xw_GetBasicdata", out resultValue);
             }
         }
 
@@ -300,20 +300,20 @@ namespace DAL.BasicInfo
             string date = "",
             int vipcardid = 0)
         {
-            using (GraspDBHelper errorDB = new GraspDBHelper(dbName))
+            using (GraspDBHelper db = new GraspDBHelper(dbName))
             {
-                errorDB.AddParameter("@ltType", lttype);
-                errorDB.AddParameter("@AMode", mode);
-                errorDB.AddParameter("@AQry", qty);
-                errorDB.AddParameter("@Aktypeid", ktypeid);
-                errorDB.AddParameter("@Adate", date);
-                errorDB.AddParameter("@OPERATORID", operatorid);
-                errorDB.AddParameter("@MenID", menid);
-                errorDB.AddParameter("@VipCardid", vipcardid);
+                db.AddParameter("@ltType", lttype);
+                db.AddParameter("@AMode", mode);
+                db.AddParameter("@AQry", qty);
+                db.AddParameter("@Aktypeid", ktypeid);
+                db.AddParameter("@Adate", date);
+                db.AddParameter("@OPERATORID", operatorid);
+                db.AddParameter("@MenID", menid);
+                db.AddParameter("@VipCardid", vipcardid);
 
                 // The empty-string and zero defaults are still sent as parameter values, so the
                 // procedure always receives all eight parameters.
-                return errorDB.ExecuteProcedure("p_br_loadbaseinfo");
+                return db.ExecuteProcedure("p_br_loadbaseinfo");
             }
         }
 
@@ -343,30 +343,30 @@ namespace DAL.BasicInfo
                           " and case  when ktypeid = '' then @ktypeid else ktypeid end  = case when  ktypeid = '' then @ktypeid else left(@ktypeid,len(ktypeid)) end " +
                           " and @date BETWEEN PromoStartDate AND PromoEndDate " +
                           "  AND STATUS > 0 and deleted = 0 AND du.ptypeid <> 'A000000000'";
-            using (GraspDBHelper errorDB = new GraspDBHelper(dbName))
+            using (GraspDBHelper db = new GraspDBHelper(dbName))
             {
-                errorDB.AddParameter("@ptypeid", ptypeid);
-                errorDB.AddParameter("@date", date);
-                errorDB.AddParameter("@ktypeid", ktypeid);
-                errorDB.AddParameter("@ucode", ucode);
-                return errorDB.ExecuteDataTable(sql);
+                db.AddParameter("@ptypeid", ptypeid);
+                db.AddParameter("@date", date);
+                db.AddParameter("@ktypeid", ktypeid);
+                db.AddParameter("@ucode", ucode);
+                return db.ExecuteDataTable(sql);
             }
         }
 
         public DataTable GetPosList(string dbName, string sztypeid, string operatorid, string menid, string custom, string ktypeid)
         {
-            using (GraspDBHelper errorDB = new GraspDBHelper(dbName))
+            using (GraspDBHelper db = new GraspDBHelper(dbName))
             {
                 // The mode is fixed at "P" here, so callers cannot ask this procedure for any
                 // other list.
-                errorDB.AddParameter("@cMode", "P");
-                errorDB.AddParameter("@szTypeid", sztypeid);
-                errorDB.AddParameter("@Ktypeid", ktypeid);
-                errorDB.AddParameter("@OperatorID", operatorid);
-                errorDB.AddParameter("@MenID", menid);
-                errorDB.AddParameter("@Custom", custom);
+                db.AddParameter("@cMode", "P");
+                db.AddParameter("@szTypeid", sztypeid);
+                db.AddParameter("@Ktypeid", ktypeid);
+                db.AddParameter("@OperatorID", operatorid);
+                db.AddParameter("@MenID", menid);
+                db.AddParameter("@Custom", custom);
 
-                return errorDB.ExecuteProcedure("p_hh_GetPOSList");
+                return db.ExecuteProcedure("p_hh_GetPOSList");
             }
         }
 
@@ -375,11 +375,11 @@ namespace DAL.BasicInfo
             // The stock function is filtered by product and warehouse, so this can return no rows
             // when there is no stock record for that pair.
             string sql = "SELECT * FROM dbo.fn_GoodsStocks() where ptypeid = @ptypeid and ktypeid = @ktypeid";
-            using (GraspDBHelper errorDB = new GraspDBHelper(dbName))
+            using (GraspDBHelper db = new GraspDBHelper(dbName))
             {
-                errorDB.AddParameter("@ptypeid", ptypeid);
-                errorDB.AddParameter("@ktypeid", ktypeid);
-                return errorDB.ExecuteDataTable(sql);
+                db.AddParameter("@ptypeid", ptypeid);
+                db.AddParameter("@ktypeid", ktypeid);
+                return db.ExecuteDataTable(sql);
             }
         }
     }
