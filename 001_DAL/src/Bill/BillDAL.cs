@@ -924,8 +924,8 @@ namespace DAL.Bill
                 // Z_InsertBakdly. @vchcode uses vlchcode chosen above.
                 saveHas["retailvchcode"] = billdata.GetValue<string>("vchcode");
                 saveHas["bakvchcode"] = billdata.GetValue<string>("backvchcode");
-                saveHas["handzerocost"] = handzerocost.ToString();
-                saveHas["inputcostprice"] = inputcostprice.ToString();
+                saveHas["handzerocost"] = handzerocost;
+                saveHas["inputcostprice"] = inputcostprice;
                 saveHas["rowid"] = sprowid.ToString();
                 saveHas["colrowno"] = spcolrowno.ToString();
                 saveHas["modivchcode"] = strTransVchcode.ToString();

@@ -393,8 +393,8 @@ namespace DAL.Bill
                 data["inputcostprice"] = szinputcostprice.ToString();
                 data["rowid"] = szrowid.ToString();
                 data["colrowno"] = szcolrowno.ToString();
-                data["modivchcode"] = modivchcode.ToString();
-                data["vchcode"] = vchcode.ToString();
+                data["modivchcode"] = modivchcode;
+                data["vchcode"] = vchcode;
                 data["atypeid"] = szatypeid.ToString();
                 data["btypeid"] = szbtypeid.ToString();
                 data["etypeid"] = szetypeid.ToString();
@@ -427,7 +427,7 @@ namespace DAL.Bill
                 data["assdiscountprice"] = szassdiscountprice.ToString();
                 data["asstaxprice"] = szasstaxprice.ToString();
                 data["unitrate"] = szunitrate.ToString();
-                data["vchtype"] = vchtypeStr.ToString();
+                data["vchtype"] = vchtypeStr;
                 data["costmode"] = szcostmode.ToString();
                 data["unit"] = szunit.ToString();
                 data["ordercode"] = szordercode.ToString();
@@ -886,9 +886,9 @@ namespace DAL.Bill
                 UpdateBSXwDsfProc updateBSProc = new UpdateBSXwDsfProc();
                 IHashObject bsData = new HashObject();
                 bsData["szrowid"] = szLRowID.ToString();
-                bsData["nmodi"] = nmodi.ToString();
-                bsData["nvchcode"] = nvchcode.ToString();
-                bsData["nvchtype"] = nvchtype.ToString();
+                bsData["nmodi"] = nmodi;
+                bsData["nvchcode"] = nvchcode;
+                bsData["nvchtype"] = nvchtype;
                 bsData["ndlyorder"] = ndlyorder.ToString();
                 bsData["xw_dsf1"] = sxw_dsf1.ToString();
                 bsData["xw_dsf2"] = sxw_dsf2.ToString();
