@@ -126,9 +126,7 @@ namespace DAL.Bill
                 helper.AddParameter("@sltypeid", details.GetValue<string>("sltypeid", ""));
 
                 // The procedure's return code is passed straight back to the caller.
-                int retValue = helper.ExecuteReturnValueProcedure("p_hh_SaveRetailDly");
-
-                return retValue;
+                return helper.ExecuteReturnValueProcedure("p_hh_SaveRetailDly");
             }
         }
 
@@ -227,9 +225,7 @@ namespace DAL.Bill
 
                 // The same procedure as CreateDlyDetail is used, so account lines are stored as
                 // detail rows with zeroed goods columns.
-                int retValue = helper.ExecuteReturnValueProcedure("p_hh_SaveRetailDly");
-
-                return retValue;
+                return helper.ExecuteReturnValueProcedure("p_hh_SaveRetailDly");
             }
         }
 
@@ -484,8 +480,7 @@ namespace DAL.Bill
                 helper.AddParameter("@dTotal", total);
                 helper.AddParameter("@nType", type);
                 helper.AddParameter("@lsFee", lsfee);
-                int retValue= helper.ExecuteReturnValueProcedure("Lcb_SaveToGatheringDly");
-                return retValue;
+                return helper.ExecuteReturnValueProcedure("Lcb_SaveToGatheringDly");
             }
         }
 
@@ -644,9 +639,7 @@ namespace DAL.Bill
                 helper.AddParameter("@DataSource", billData.GetValue<string>("datasource", ""));
                 // The operator id is sent as a string and defaults to "0".
                 helper.AddParameter("@MenID", billData.GetValue<string>("menid", "0"));
-                int retValue = helper.ExecuteReturnValueProcedure("Z_Insertdlyndx");
-
-                return retValue;
+                return helper.ExecuteReturnValueProcedure("Z_Insertdlyndx");
             }
         }
 

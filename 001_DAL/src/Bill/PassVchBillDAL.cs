@@ -968,13 +968,11 @@ namespace DAL.Bill
             if (spObject == null) { return spReturnData; }
             spObject.Run(dbHelper, data);
 
-            spReturnData = spObject.ReturnValues.GetValue<IHashObject>("returnValue");
-            return spReturnData;
+            return spObject.ReturnValues.GetValue<IHashObject>("returnValue");
         }
 
         public IHashObject CreateApplyDly(DbHelper dbHelper)
         {
-            IHashObject spReturnData = new HashObject();
             CreateApplyDlyProc spObject = new CreateApplyDlyProc();
             IHashObject data = new HashObject();
             // Sends BillIndex's new and old codes with empty type filters, so the procedure does
@@ -988,8 +986,7 @@ namespace DAL.Bill
             data["hightauditstatus"] = BillIndex.HightauditStatus;
             spObject.Run(dbHelper, data);
 
-            spReturnData = spObject.ReturnValues.GetValue<IHashObject>("returnValue");
-            return spReturnData;
+            return spObject.ReturnValues.GetValue<IHashObject>("returnValue");
         }
         /// <summary>
         /// 调用 za_createDly 存储过程
@@ -997,7 +994,6 @@ namespace DAL.Bill
         /// <returns>生成dly的结果(返回dlyord)</returns>
         public IHashObject CreateDly(DbHelper dbHelper, int billOpenBillSate = 0)
         {
-            IHashObject spReturnData = new HashObject();
             Proc spObject = null;
             IHashObject data = new HashObject();
             // State 4 runs the modify procedure with mode 'M', passing the new code as modiVchCode
@@ -1031,8 +1027,7 @@ namespace DAL.Bill
 
             spObject.Run(dbHelper, data);
 
-            spReturnData = spObject.ReturnValues.GetValue<IHashObject>("returnValue");
-            return spReturnData;
+            return spObject.ReturnValues.GetValue<IHashObject>("returnValue");
         }
 
         /// <summary>
@@ -1106,10 +1101,8 @@ namespace DAL.Bill
             //否则有需要提示的信息
             else
             {
-                DataTable AgetTbCount = spReturn.GetValue<DataTable>("table");
-
                 HashObject hashResult = new HashObject();
-                hashResult["table"] = AgetTbCount;
+                hashResult["table"] = spReturn.GetValue<DataTable>("table");
                 hashResult["checkmode"] = spReturn["erroNum"];
 
                 return hashResult;

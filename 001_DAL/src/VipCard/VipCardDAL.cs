@@ -27,9 +27,7 @@ namespace DAL.VipCard
                 dbHelper.AddParameter("@cmode", "T");
                 dbHelper.AddParameter("@OperatorID", operatorid);
                 dbHelper.AddParameter("@CardID", 0);
-                DataTable dataSource = dbHelper.ExecuteProcedure("P_HH_VipCardLoadInfo");
-
-                return dataSource;
+                return dbHelper.ExecuteProcedure("P_HH_VipCardLoadInfo");
             }
         }
     
@@ -55,8 +53,7 @@ namespace DAL.VipCard
                 }
                 dbHelper.AddParameter("@OperatorID",operatorid);
                 dbHelper.AddParameter("@WhereSql", wheresql);
-                DataTable dataSource = dbHelper.ExecuteProcedure("p_hh_GetVipSelect");
-                return dataSource;
+                return dbHelper.ExecuteProcedure("p_hh_GetVipSelect");
             }
         }
         
@@ -77,9 +74,7 @@ namespace DAL.VipCard
                 dbHelper.AddParameter("@OperatorID", operatorid);
                 dbHelper.AddParameter("@CardID", cardid);
                 dbHelper.AddParameter("@ParamSQL","");
-                DataTable dataSource = dbHelper.ExecuteProcedure("P_HH_VipCardLoadInfo");
-
-                return dataSource;
+                return dbHelper.ExecuteProcedure("P_HH_VipCardLoadInfo");
             }
         }
         /// <summary>
