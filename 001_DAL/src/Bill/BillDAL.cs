@@ -147,17 +147,14 @@ namespace DAL.Bill
             string spX = "";
             string spY = "";
             string spZ = "";
-            string spA = "";
 
-            // Filler patterns per row: spX is an empty segment, spY is 0, spZ is 1 and spA is 2.
-            // For a count of 3, spY is "ǒǜ0ǒǜ0ǒǜ0" and spZ is "ǒǜ1ǒǜ1ǒǜ1". spA is built but never
-            // sent.
+            // Filler patterns per row: spX is an empty segment, spY is 0 and spZ is 1. For a
+            // count of 3, spY is "ǒǜ0ǒǜ0ǒǜ0" and spZ is "ǒǜ1ǒǜ1ǒǜ1".
             for (int i = 0; i < count; i++)
             {
                 spX = spX + "ǒǜ";
                 spY = spY + "ǒǜ0";
                 spZ = spZ + "ǒǜ1";
-                spA = spA + "ǒǜ2";
             }
 
             using (GraspDBHelper helper = new GraspDBHelper(dbName))

@@ -503,9 +503,6 @@ namespace DAL.Bill
                 InsertDetailProc.Run(dbHelper, data);
                 IHashObject sp_ReturnValues = InsertDetailProc.ReturnValues.GetValue<IHashObject>("returnValue");
 
-                List<int> billVchtype = new List<int>();
-                billVchtype.Add(12);
-                billVchtype.Add(13);
                 // For retail types 12 and 13 the output of the latest batch replaces
                 // BillIndex.OutPutData and the return value. This branch never checks for a
                 // negative return value or throws.
