@@ -144,17 +144,17 @@ namespace DAL.Bill
             // column below then gets exactly that many segments, to line up with the atypeid,
             // total, usedtype and vipcardid columns supplied by the caller.
             int count = Regex.Matches(accountData.GetValue<string>("atypeid", ""), @"ǒǜ").Count;
-            string spX = "";
-            string spY = "";
-            string spZ = "";
+            string spEmpty = "";
+            string spZero = "";
+            string spOne = "";
 
-            // Filler patterns per row: spX is an empty segment, spY is 0 and spZ is 1. For a
-            // count of 3, spY is "ǒǜ0ǒǜ0ǒǜ0" and spZ is "ǒǜ1ǒǜ1ǒǜ1".
+            // Filler patterns per row: spEmpty is an empty segment, spZero is 0 and spOne is 1.
+            // For a count of 3, spZero is "ǒǜ0ǒǜ0ǒǜ0" and spOne is "ǒǜ1ǒǜ1ǒǜ1".
             for (int i = 0; i < count; i++)
             {
-                spX = spX + "ǒǜ";
-                spY = spY + "ǒǜ0";
-                spZ = spZ + "ǒǜ1";
+                spEmpty = spEmpty + "ǒǜ";
+                spZero = spZero + "ǒǜ0";
+                spOne = spOne + "ǒǜ1";
             }
 
             using (GraspDBHelper helper = new GraspDBHelper(dbName))
@@ -174,51 +174,51 @@ namespace DAL.Bill
                 helper.AddParameter("@KTYPEID", accountData.GetValue<string>("ktypeid", ""));
                 // The account lines carry no product, location or dates, so these columns get
                 // empty segments of the matching count.
-                helper.AddParameter("@KWTYPEID", spX);
-                helper.AddParameter("@PTYPEID", spX);
-                helper.AddParameter("@QTY", spY);
-                helper.AddParameter("@SideQty", spY);
-                helper.AddParameter("@PRICE", spY);
+                helper.AddParameter("@KWTYPEID", spEmpty);
+                helper.AddParameter("@PTYPEID", spEmpty);
+                helper.AddParameter("@QTY", spZero);
+                helper.AddParameter("@SideQty", spZero);
+                helper.AddParameter("@PRICE", spZero);
                 helper.AddParameter("@TOTAL", accountData.GetValue<string>("total", ""));
-                helper.AddParameter("@DISCOUNT", spY);
-                helper.AddParameter("@DISCOUNTPRICE", spY);
-                helper.AddParameter("@DISCOUNTTOTAL", spY);
-                helper.AddParameter("@Prodate", spX);
-                helper.AddParameter("@Blockno", spX);
-                helper.AddParameter("@goodsorderID", spY);
-                helper.AddParameter("@COMMENT", spX);
+                helper.AddParameter("@DISCOUNT", spZero);
+                helper.AddParameter("@DISCOUNTPRICE", spZero);
+                helper.AddParameter("@DISCOUNTTOTAL", spZero);
+                helper.AddParameter("@Prodate", spEmpty);
+                helper.AddParameter("@Blockno", spEmpty);
+                helper.AddParameter("@goodsorderID", spZero);
+                helper.AddParameter("@COMMENT", spEmpty);
                 helper.AddParameter("@usedtype", accountData.GetValue<string>("usedtype", ""));
-                helper.AddParameter("@PSTUTAS", spY);
-                helper.AddParameter("@COSTMODE", spY);
-                helper.AddParameter("@UNIT", spY);
-                helper.AddParameter("@ORDERCODE", spY);
-                helper.AddParameter("@ORDERDLYCODE", spY);
+                helper.AddParameter("@PSTUTAS", spZero);
+                helper.AddParameter("@COSTMODE", spZero);
+                helper.AddParameter("@UNIT", spZero);
+                helper.AddParameter("@ORDERCODE", spZero);
+                helper.AddParameter("@ORDERDLYCODE", spZero);
                 helper.AddParameter("@VIPCARDID", accountData.GetValue<string>("vipcardid", ""));
-                helper.AddParameter("@AssQty", spY);
-                helper.AddParameter("@AssPrice", spY);
-                helper.AddParameter("@AssDiscountPrice", spY);
+                helper.AddParameter("@AssQty", spZero);
+                helper.AddParameter("@AssPrice", spZero);
+                helper.AddParameter("@AssDiscountPrice", spZero);
                 // The unit rate is set to 1 for every account line, while the other numeric
                 // columns are 0.
-                helper.AddParameter("@UnitRate", spZ);
-                helper.AddParameter("@PromoVchcode", spY);
-                helper.AddParameter("@PDummyCode", spY);
-                helper.AddParameter("@Promotype", spY);
-                helper.AddParameter("@pgManCode", spY);
-                helper.AddParameter("@SnManCode", spY);
-                helper.AddParameter("@PjobManCode", spY);
-                helper.AddParameter("@KwManCode", spY);
-                helper.AddParameter("@pgholqty", spY);
-                helper.AddParameter("@pgholInqty", spY);
-                helper.AddParameter("@COSTPRICE", spY);
-                helper.AddParameter("@COSTTOTAL", spY);
-                helper.AddParameter("@RetailPrice", spY);
-                helper.AddParameter("@HandZeroCost", spY);
-                helper.AddParameter("@InputCostPrice", spY);
-                helper.AddParameter("@UsefulEndDate", spX);
-                helper.AddParameter("@GoodsBatchID", spY);
-                helper.AddParameter("@szUbarcode", spX);
-                helper.AddParameter("@Prcaticed", spX);
-                helper.AddParameter("@sltypeid", spX);
+                helper.AddParameter("@UnitRate", spOne);
+                helper.AddParameter("@PromoVchcode", spZero);
+                helper.AddParameter("@PDummyCode", spZero);
+                helper.AddParameter("@Promotype", spZero);
+                helper.AddParameter("@pgManCode", spZero);
+                helper.AddParameter("@SnManCode", spZero);
+                helper.AddParameter("@PjobManCode", spZero);
+                helper.AddParameter("@KwManCode", spZero);
+                helper.AddParameter("@pgholqty", spZero);
+                helper.AddParameter("@pgholInqty", spZero);
+                helper.AddParameter("@COSTPRICE", spZero);
+                helper.AddParameter("@COSTTOTAL", spZero);
+                helper.AddParameter("@RetailPrice", spZero);
+                helper.AddParameter("@HandZeroCost", spZero);
+                helper.AddParameter("@InputCostPrice", spZero);
+                helper.AddParameter("@UsefulEndDate", spEmpty);
+                helper.AddParameter("@GoodsBatchID", spZero);
+                helper.AddParameter("@szUbarcode", spEmpty);
+                helper.AddParameter("@Prcaticed", spEmpty);
+                helper.AddParameter("@sltypeid", spEmpty);
 
                 // The same procedure as CreateDlyDetail is used, so account lines are stored as
                 // detail rows with zeroed goods columns.
