@@ -749,7 +749,7 @@ namespace DAL.Bill
             string vlchcode = string.Empty;
             string saveoption = string.Empty;
             string savedupdata = string.Empty;
-            string vchtype1 = string.Empty;
+            string vchtypeStr = string.Empty;
             string handzerocost = String.Empty;
             string inputcostprice = String.Empty;
             // Detail rows are packed column by column into separator-joined strings. Each value is
@@ -792,7 +792,7 @@ namespace DAL.Bill
                     // row added to the batch is the one kept.
                     saveoption = obj.GetValue<string>("saveoption", string.Empty);
                     savedupdata = obj.GetValue<string>("savedupdata", string.Empty);
-                    vchtype1 = billdata.GetValue<string>("vchtype");
+                    vchtypeStr = billdata.GetValue<string>("vchtype");
                     spatypeid.Append(strspSplit + obj.GetValue<string>("atypeid"));
                     spbtypeid.Append(strspSplit + obj.GetValue<string>("btypeid"));
                     spetypeid.Append(strspSplit + obj.GetValue<string>("etypeid"));
@@ -952,7 +952,7 @@ namespace DAL.Bill
                 saveHas["assdiscountprice"] = spassdiscountprice.ToString();
                 saveHas["asstaxprice"] = spasstaxprice.ToString();
                 saveHas["unitrate"] = spunitrates.ToString();
-                saveHas["vchtype"] = vchtype1.ToString();
+                saveHas["vchtype"] = vchtypeStr.ToString();
                 saveHas["costmode"] = spcostmode.ToString();
                 saveHas["unit"] = spunit.ToString();
                 saveHas["ordercode"] = sporderCode.ToString();
