@@ -440,9 +440,9 @@ namespace DLL.Bill
         }
 
         //销售零售单产生收款单
-        public static void SaveToBakGathering(string dbname, string v1, int v2, int nGatheringVchCode, string money, int v4, out int nRet, int v5, int v6, string dPendTotal)
+        public static void SaveToBakGathering(string dbname, string szBTypeID, int nVchcode, int nGatheringVchCode, string money, int nType, out int nRet, int lsFee, int nRetail, string dPendTotal)
         {
-            billDAL.SaveToBakGathering(dbname, v1, v2, nGatheringVchCode, money, v4, out nRet, v5, v6, dPendTotal);
+            billDAL.SaveToBakGathering(dbname, szBTypeID, nVchcode, nGatheringVchCode, money, nType, out nRet, lsFee, nRetail, dPendTotal);
         }
 
         /// <summary>
