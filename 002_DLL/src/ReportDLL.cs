@@ -54,7 +54,7 @@ namespace DLL
             catch (Exception ex)
             {
                 backdata["errorcode"] = 500;
-                backdata["errormsg"] = ex.Message.ToString();
+                backdata["errormsg"] = ex.Message;
                 return backdata;
             }
         }
@@ -89,7 +89,7 @@ namespace DLL
             catch (Exception ex)
             {
                 data["errorcode"] = 500;
-                data["errormsg"] = ex.Message.ToString();
+                data["errormsg"] = ex.Message;
                 return data;
             }
         }
@@ -129,7 +129,7 @@ namespace DLL
             catch (Exception ex)
             {
                 data["errorcode"] = 500;
-                data["errormsg"] = ex.Message.ToString();
+                data["errormsg"] = ex.Message;
                 return data;
             }
         }
@@ -153,7 +153,7 @@ namespace DLL
             catch (Exception ex)
             {
                 data["errorcode"] = 500;
-                data["errormsg"] = ex.Message.ToString();
+                data["errormsg"] = ex.Message;
                 return data;
             }
         }
@@ -175,7 +175,7 @@ namespace DLL
             catch (Exception ex)
             {
                 data["errorcode"] = 500;
-                data["errormsg"] = ex.Message.ToString();
+                data["errormsg"] = ex.Message;
                 return data;
             }
         }

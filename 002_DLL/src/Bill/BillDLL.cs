@@ -74,7 +74,7 @@ namespace DLL.Bill
             catch (Exception e)
             {
                 ret["errorcode"] = 500;
-                ret["errormsg"] = e.Message.ToString();
+                ret["errormsg"] = e.Message;
                 return ret;
             }
         }
@@ -101,7 +101,7 @@ namespace DLL.Bill
             catch (Exception e)
             {
                 ret["errorcode"] = 500;
-                ret["errormsg"] = e.Message.ToString();
+                ret["errormsg"] = e.Message;
                 return ret;
             }
         }
@@ -605,7 +605,7 @@ namespace DLL.Bill
             catch (Exception e)
             {
                 ret["errorcode"] = 500;
-                ret["errormsg"] = e.Message.ToString();
+                ret["errormsg"] = e.Message;
                 return ret;
             }
         }
@@ -693,7 +693,7 @@ namespace DLL.Bill
             catch (Exception e)
             {
                 ret["errorcode"] = 500;
-                ret["errormsg"] = e.Message.ToString();
+                ret["errormsg"] = e.Message;
                 return ret;
             }
         }
@@ -715,7 +715,7 @@ namespace DLL.Bill
             catch (Exception e)
             {
                 ret["errorcode"] = 500;
-                ret["errormsg"] = e.Message.ToString();
+                ret["errormsg"] = e.Message;
                 return ret;
             }
         }
@@ -737,7 +737,7 @@ namespace DLL.Bill
             catch (Exception e)
             {
                 ret["errorcode"] = 500;
-                ret["errormsg"] = e.Message.ToString();
+                ret["errormsg"] = e.Message;
                 return ret;
             }
         }
@@ -759,7 +759,7 @@ namespace DLL.Bill
             catch (Exception e)
             {
                 ret["errorcode"] = 500;
-                ret["errormsg"] = e.Message.ToString();
+                ret["errormsg"] = e.Message;
                 return ret;
             }
         }
@@ -798,7 +798,7 @@ namespace DLL.Bill
             catch (Exception e)
             {
                 ret["errorcode"] = 500;
-                ret["errormsg"] = e.Message.ToString();
+                ret["errormsg"] = e.Message;
                 return ret;
             }
         }
@@ -823,7 +823,7 @@ namespace DLL.Bill
             catch (Exception e)
             {
                 ret["errorcode"] = 500;
-                ret["errormsg"] = e.Message.ToString();
+                ret["errormsg"] = e.Message;
                 return ret;
             }
         }
@@ -843,7 +843,7 @@ namespace DLL.Bill
             catch (Exception e)
             {
                 ret["errorcode"] = 500;
-                ret["errormsg"] = e.Message.ToString();
+                ret["errormsg"] = e.Message;
                 return ret;
             }
         }
@@ -865,7 +865,7 @@ namespace DLL.Bill
             catch (Exception e)
             {
                 ret["errorcode"] = 500;
-                ret["errormsg"] = e.Message.ToString();
+                ret["errormsg"] = e.Message;
                 return ret;
             }
         }

@@ -173,7 +173,7 @@ namespace DLL.Manage
                 // Any exception, including a bad cast of an array element, is reported as
                 // errorcode 500 with the exception message.
                 returnValue["errorcode"] = 500;
-                returnValue["errormsg"] = ex.Message.ToString();
+                returnValue["errormsg"] = ex.Message;
                 return returnValue;
             }
         }

@@ -39,7 +39,7 @@ namespace DLL.Promo
                 jo["errorcode"] = 500;
                 // Only the message is kept, not the stack trace or the exception type. Diagnosing
                 // a 500 from the envelope alone gives little more than this text.
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -63,7 +63,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -97,7 +97,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -131,7 +131,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -155,7 +155,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -198,7 +198,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -222,7 +222,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -250,7 +250,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -275,7 +275,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -294,7 +294,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -313,7 +313,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -332,7 +332,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -351,7 +351,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -370,7 +370,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -393,7 +393,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -416,7 +416,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -435,7 +435,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }
@@ -454,7 +454,7 @@ namespace DLL.Promo
             catch (Exception ex)
             {
                 jo["errorcode"] = 500;
-                jo["errormsg"] = ex.Message.ToString();
+                jo["errormsg"] = ex.Message;
                 return jo;
             }
         }

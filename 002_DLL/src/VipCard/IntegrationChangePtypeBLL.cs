@@ -49,7 +49,7 @@ namespace DLL.VipCard
             catch (Exception e)
             {
                 returnValue["errorcode"] = 500;
-                returnValue["errormsg"] = e.Message.ToString();
+                returnValue["errormsg"] = e.Message;
                 return returnValue;
             }
         }
@@ -447,7 +447,7 @@ namespace DLL.VipCard
             catch (Exception e)
             {
                 returnValue["errorcode"] = 500;
-                returnValue["errormsg"] = e.Message.ToString();
+                returnValue["errormsg"] = e.Message;
                 return returnValue;
             }
         }
@@ -517,7 +517,7 @@ namespace DLL.VipCard
             catch (Exception e)
             {
                 retVal["errorcode"] = 500;
-                retVal["errormsg"] = e.Message.ToString();
+                retVal["errormsg"] = e.Message;
                 return retVal;
             }
         }
@@ -536,7 +536,7 @@ namespace DLL.VipCard
             catch (Exception e)
             {
                 retVal["errorcode"] = 500;
-                retVal["errormsg"] = e.Message.ToString();
+                retVal["errormsg"] = e.Message;
                 return retVal;
             }
         }
