@@ -29,7 +29,7 @@ namespace DLL.Manage
                 // Both tables are read inside the same try, so a failure on either one returns no
                 // data at all.
                 DataTable dtLimit = dal.GetLoginLimit(dbName);
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 ret["loginuser"] = dt;
                 ret["loginlimit"] = dtLimit;
@@ -37,7 +37,7 @@ namespace DLL.Manage
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -62,12 +62,12 @@ namespace DLL.Manage
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
             
-            ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+            ret[Numeric.ERROR_CODE] = Numeric.NUM0;
             ret[Numeric.ERROR_MSG] = "";
             ret["subvalue"] = dt;
             return ret;
@@ -89,18 +89,18 @@ namespace DLL.Manage
             }
             catch (Exception ex) 
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
             // The DAL signals a SQL failure by returning -1.
             if (c == -1)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM500;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM500;
                 ret[Numeric.ERROR_MSG] = "sql excute error";
                 return ret;
             }
-            ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+            ret[Numeric.ERROR_CODE] = Numeric.NUM0;
             ret[Numeric.ERROR_MSG] = "";
             return ret;
         }
@@ -124,12 +124,12 @@ namespace DLL.Manage
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
             
-            ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+            ret[Numeric.ERROR_CODE] = Numeric.NUM0;
             ret[Numeric.ERROR_MSG] = "";
             IHashObject cfgHo = new HashObject();
             // Reading htable throws KeyNotFoundException if a key is missing, and that happens
@@ -153,14 +153,14 @@ namespace DLL.Manage
             try
             {
                 DataTable dt = dal.GetDitDefFomat(dbName);
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 ret["lists"] = dt;
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -178,14 +178,14 @@ namespace DLL.Manage
             try
             {
                 DataTable dt = dal.GetMenInfo(dbName);
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 ret["lists"] = dt;
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -201,14 +201,14 @@ namespace DLL.Manage
             try
             {
                 DataTable dt = dal.GetPosInfo(dbName);
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 ret["lists"] = dt;
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -224,14 +224,14 @@ namespace DLL.Manage
             try
             {
                 DataTable dt = dal.GetAllSysData(dbName);
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 ret["sysdata"] = dt;
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -248,14 +248,14 @@ namespace DLL.Manage
             try
             {
                 DataTable dt = dal.GetAllSysCon(dbName);
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 ret["sysdata"] = dt;
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -273,14 +273,14 @@ namespace DLL.Manage
             try
             {
                 DataTable dt = dal.GetPosBingdingInfo(dbName,posName);
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 ret["lists"] = dt;
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -303,7 +303,7 @@ namespace DLL.Manage
                 DataTable dtPright = dal.GetMDRight(dbName, "p",menID);
                 DataTable dtBright = dal.GetMDRight(dbName, "b", menID);
                 DataTable dtAright = dal.GetMDRight(dbName, "a", menID);
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 ret["md_pright"] = dtPright;
                 ret["md_bright"] = dtBright;
@@ -312,7 +312,7 @@ namespace DLL.Manage
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }

@@ -44,13 +44,13 @@ namespace DLL.VipCard
                 DataRow graph = dal.GetGraph(dbName, CardGraph(cardid));
                 byte[] file = graph == null ? null : graph[0] as byte[];
                 ret["imgstr"] = file == null ? "" : Convert.ToBase64String(file);
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -106,14 +106,14 @@ namespace DLL.VipCard
                     graph["file"] = Convert.FromBase64String(imgstr);
                     dal.SaveFileToDB(dbName, graph);
                 }
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 ret["cardid"] = cardid;
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM500;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM500;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -135,7 +135,7 @@ namespace DLL.VipCard
                     ret[Numeric.ERROR_MSG] = "会员卡缴费失败！";
                     return ret;
                 }
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 ret["vchcode"] = outParam.GetValue<int>("@nvchcode");
                 ret["uniqueid"] = outParam.GetValue<string>("@uniqueID");
@@ -143,7 +143,7 @@ namespace DLL.VipCard
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM500;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM500;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -164,13 +164,13 @@ namespace DLL.VipCard
                     ret[Numeric.ERROR_MSG] = "会员卡积分处理失败！";
                     return ret;
                 }
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM500;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM500;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -205,7 +205,7 @@ namespace DLL.VipCard
             catch (Exception ex)
             {
                 ret = new HashObject();
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM500;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM500;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -231,14 +231,14 @@ namespace DLL.VipCard
                     ret[Numeric.ERROR_MSG] = "会员卡储值修改失败！";
                     return ret;
                 }
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 ret["cursave"] = outParam.GetValue<decimal>("@dCurSave");
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM500;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM500;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -264,13 +264,13 @@ namespace DLL.VipCard
                         return ret;
                     }
                 }
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM500;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM500;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -285,13 +285,13 @@ namespace DLL.VipCard
             try
             {
                 dal.ModifyIntegralReckon(dbName, vchcode, vchtype);
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM500;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM500;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -306,13 +306,13 @@ namespace DLL.VipCard
             try
             {
                 dal.UpdateVipSale(dbName, vipcardid, vchcode, vchtype, operatorid, savetotal, lastrate, lastdiscounttotal);
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM500;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM500;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -347,13 +347,13 @@ namespace DLL.VipCard
                     ret[Numeric.ERROR_MSG] = outParam.GetValue<string>("@ErrMsg", "");
                     return ret;
                 }
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM500;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM500;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -386,13 +386,13 @@ namespace DLL.VipCard
                         dbHelper.ExecuteNonQuerySQL("update xjjList set used = 0 where Number in (" + string.Join(",", paramNames.ToArray()) + ")");
                     }
                 }
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM500;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM500;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -440,13 +440,13 @@ namespace DLL.VipCard
             try
             {
                 ret["lists"] = dal.GetVIPCardTypes(dbName);
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM0;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM0;
                 ret[Numeric.ERROR_MSG] = "";
                 return ret;
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
@@ -547,7 +547,7 @@ namespace DLL.VipCard
             }
             catch (Exception ex)
             {
-                ret[Numeric.ERROR_CODE] = (int)Numeric.NUM3;
+                ret[Numeric.ERROR_CODE] = Numeric.NUM3;
                 ret[Numeric.ERROR_MSG] = ex.Message;
                 return ret;
             }
