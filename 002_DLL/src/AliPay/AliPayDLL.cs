@@ -98,7 +98,7 @@ namespace DLL.AliPay
                 // A payment row is written only after the gateway reports success. If the insert
                 // fails it is only logged, so the caller still gets result true for money that was
                 // taken.
-                int ret = new PayDAL().InsertAliPayInfo(dbName, vchcode.ToString(), ((int)vchtype).ToString(), guid, outtradeno, tradeno, Convert.ToDecimal(total_fee), "", "zfb", false);
+                int ret = new PayDAL().InsertAliPayInfo(dbName, vchcode.ToString(), vchtype.ToString(), guid, outtradeno, tradeno, Convert.ToDecimal(total_fee), "", "zfb", false);
                 if (ret != 1)
                 {
                     PayLog.WriteLog(PayCategory.Pay, "插入支付宝支付信息表失败", string.Format("Vchcode:{0},VchType:{1},WxTradeId:{2},TradeId:{3}", vchcode, vchtype, tradeno, outtradeno));
@@ -133,7 +133,7 @@ namespace DLL.AliPay
                 string tradeno = result.TradeNo;
                 // The final flag is true for refund rows and false for payment rows in MicroPay. A
                 // failed insert is logged and does not change the returned result.
-                int ret = new PayDAL().InsertAliPayInfo(dbName, vchcode.ToString(), ((int)vchtype).ToString(), guid, outtradeno, tradeno, Convert.ToDecimal(total), "", "zfb", true);
+                int ret = new PayDAL().InsertAliPayInfo(dbName, vchcode.ToString(), vchtype.ToString(), guid, outtradeno, tradeno, Convert.ToDecimal(total), "", "zfb", true);
                 if (ret != 1)
                 {
                     PayLog.WriteLog(PayCategory.Refund, "插入支付宝退款信息表失败", string.Format("Vchcode:{0},VchType:{1},RefundTradeId:{2},AliRefundTradeId:{3}", vchcode, vchtype, outtradeno, tradeno));
