@@ -272,7 +272,7 @@ namespace DLL.StockCheck
                         result = saveResult.GetValue<int>("retValue");
                         if (result < 0) break;
 
-                        Convert.ToInt32(saveResult.GetValue<int>("@checkedid"));
+                        saveResult.GetValue<int>("@checkedid");
                     }
                 }
                 // Check history is updated only when every batch returned 0. An empty checkData
