@@ -125,11 +125,9 @@ namespace DLL.Manage
 
                 // Stock-count data is one object, not an array, and is saved with the last
                 // argument false.
-                IHashObject stocKCheckData = billData.GetValue<IHashObject>("stockcheck", null);
-                if (stocKCheckData != null)
+                IHashObject checkInfo = billData.GetValue<IHashObject>("stockcheck", null);
+                if (checkInfo != null)
                 {
-                    IHashObject stockCheck = stocKCheckData;
-                    IHashObject checkInfo = stockCheck;
                     object[] checkData = checkInfo.GetValue<object[]>("checkdata", new object[] { });
                     var retchkinfo = StockCheckDLL.SaveCheckData(dbName, checkInfo, checkData, false);
                     // A stock-count failure does not abort the upload and does not set errorcode.
