@@ -258,8 +258,8 @@ namespace DLL.VipCard
 
             billData["date"] = data.GetValue<string>("date");
             // A new bill number of voucher type 139 is drawn on every call, including updates.
-            billData["number"] = BillNumberUtils.GetBillNumber(dbName, 139, data.GetValue<string>("btypeid"), "");
-            billData["vchtype"] = 139;
+            billData["number"] = BillNumberUtils.GetBillNumber(dbName, (int)VchType.GIVE_VCHTYPE, data.GetValue<string>("btypeid"), "");
+            billData["vchtype"] = (int)VchType.GIVE_VCHTYPE;
             // The summary is built from the card number and the points spent. A missing value adds
             // nothing to the text.
             billData["summary"] = data.GetValue<string>("cardno") + "号会员卡，" + data.GetValue<string>("dealintegral") + "积分兑换商品。";
@@ -360,7 +360,7 @@ namespace DLL.VipCard
                     newRowdata["usedtype"] = 1;  //商品状态
                     newRowdata["period"] = 0;      //帐期
                     newRowdata["unitrate"] = rowValue.GetValue<decimal>("urate", 0);   //系数
-                    newRowdata["vchtype"] = 139;
+                    newRowdata["vchtype"] = (int)VchType.GIVE_VCHTYPE;
                     newRowdata["costmode"] = rowValue.GetValue<int>("costmode", 0);
                     newRowdata["unit"] = rowValue.GetValue<int>("unit", 0); //单位
                     newRowdata["ordercode"] = 0;   //订单编号
