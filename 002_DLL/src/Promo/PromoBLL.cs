@@ -214,7 +214,7 @@ namespace DLL.Promo
                 // vchtype 12 maps to a direction of 1 and every other vchtype maps to -1. The DAL
                 // gets only this sign, never the raw vchtype. A new bill type that should add to
                 // the limits must be added to this test, or it will be passed as -1.
-                promoDAL.SaveFullLimits(dbName, billdate, aRowids, aPromoVchcodes, aPromoDlyOrders, aPtypeids, aKwtypeids, aUcodes, aQtys, (vchtype == 12 ? 1 : -1));
+                promoDAL.SaveFullLimits(dbName, billdate, aRowids, aPromoVchcodes, aPromoDlyOrders, aPtypeids, aKwtypeids, aUcodes, aQtys, (vchtype == (int)DLL.Utils.VchType.RETAIL_VCHTYPE ? 1 : -1));
                 jo["errorcode"] = 0;
                 jo["errormsg"] = "";
                 return jo;
