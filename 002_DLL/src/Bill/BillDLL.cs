@@ -456,14 +456,14 @@ namespace DLL.Bill
             var szNumberin = string.Empty;
 
             // Format code 4 matches the vchtype 4 used for the stored-value bill below.
-            var szNumberformat = aDAL.GetSNFormat(dbname, 4);
+            var szNumberformat = aDAL.GetSNFormat(dbname, (int)DLL.Utils.VchType.GATHERING_VCHTYPE);
 
             // nWork is added under both "nWork" and "nwork". Add throws if param already holds any
             // of these keys, so the caller must pass a hash without them.
             param.Add("nWork", 2);
             param.Add("nVchcode", 0);
             param.Add("nVchcodeNew", 0);
-            param.Add("nVchtype", 4);
+            param.Add("nVchtype", (int)DLL.Utils.VchType.GATHERING_VCHTYPE);
             param.Add("szDate", param["loginDate"]);//当前日期
             param.Add("szNumberin", szNumberin);
             param.Add("szNumber", "");
@@ -488,7 +488,7 @@ namespace DLL.Bill
             }
 
             IHashObject aBillData = new HashObject();
-            aBillData["vchtype"] = 4;
+            aBillData["vchtype"] = (int)DLL.Utils.VchType.GATHERING_VCHTYPE;
             aBillData["Draft"] = 3;
             aBillData["product_trade"] = 0;
             aBillData["vchCode"] = 0;
@@ -527,7 +527,7 @@ namespace DLL.Bill
             sSqlResultTemp.Add("nWork", 1);
             sSqlResultTemp.Add("nVchcode", 0);
             sSqlResultTemp.Add("nVchcodeNew", retVchcode);
-            sSqlResultTemp.Add("nVchtype", 4);
+            sSqlResultTemp.Add("nVchtype", (int)DLL.Utils.VchType.GATHERING_VCHTYPE);
             sSqlResultTemp.Add("szDate", string.Empty);//当前日期
             sSqlResultTemp.Add("szNumberin", szNumberin);
             sSqlResultTemp.Add("szNumber", "");
@@ -540,7 +540,7 @@ namespace DLL.Bill
             // taken, so the new rows are deleted before throwing.
             if (sSqlResultTemp.GetValue<string>("@szNumber") == "yes")
             {
-                billDAL.ClearDlyBakData(dbname, 0, 0, 4, retVchcode, 0);//删除货币流水
+                billDAL.ClearDlyBakData(dbname, 0, 0, (int)DLL.Utils.VchType.GATHERING_VCHTYPE, retVchcode, 0);//删除货币流水
                 throw new Exception("编号重复，删除单据！！");
             }
             //save draft
