@@ -872,8 +872,6 @@ namespace DLL.Bill
 
         public IHashObject HasPayData(string dbName, int vchcode, int vchtype, string paySort)
         {
-            var isPay = paySort == "W";
-
             return null;
         }
 

@@ -35,7 +35,6 @@ namespace DLL.Alipay.AlipayBase
                 cerPath += paths[i] + "\\";
             }
             string pripath = cerPath + "Data\\AlipayCert\\" + dbName + "\\app_private_key.pem";
-            bool ipath = File.Exists(pripath);
             //读取appId
             string appid = (dal.GetSysDaya(dbName, "aliappid")).ToString();
 
@@ -71,7 +70,6 @@ namespace DLL.Alipay.AlipayBase
             request.BizContent = jsonparam;
 
             PayLog.WriteLog(PayCategory.Pay, "支付宝Pay报文：发送", jsonparam);
-            var dic = request.GetParameters();
 
             AlipayTradePayResponse response = client.Execute(request);
 
@@ -210,7 +208,6 @@ namespace DLL.Alipay.AlipayBase
             request.BizContent = jsonparam;
 
             PayLog.WriteLog(PayCategory.Pay, "支付宝Query报文：发送", jsonparam);
-            var dic = request.GetParameters();
 
             AlipayTradeQueryResponse response = client.Execute(request);
             PayLog.WriteLog(PayCategory.Pay, "支付宝Query报文：结果", string.Format("【Code】:{0},【msg】:{1}", response.Code, response.errmsg));
@@ -309,7 +306,6 @@ namespace DLL.Alipay.AlipayBase
             request.BizContent = biz;
 
             PayLog.WriteLog(PayCategory.Pay, "支付宝Refund报文：发送", biz);
-            var dic = request.GetParameters();
             AlipayTradeRefundResponse response = client.Execute(request);
             PayLog.WriteLog(PayCategory.Pay, "支付宝Refund报文：结果", string.Format(" 【Code】:{0},【msg】:{1}", response.Code, response.errmsg));
 
