@@ -528,8 +528,7 @@ namespace DLL.VipCard
             try
             {
                 IHashObject outPutParam = billDal.SaveIntegral(dbName, param);
-                int retValue = outPutParam.GetValue<int>("retrunValue");
-                retVal["errorcode"] = retValue;
+                retVal["errorcode"] = outPutParam.GetValue<int>("retrunValue");
                 retVal["errormsg"] = outPutParam.GetValue<string>("@Msg", "");
                 return retVal;
             }
