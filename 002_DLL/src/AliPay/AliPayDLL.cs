@@ -53,13 +53,13 @@ namespace DLL.AliPay
             result["result"] = false;
             PayDAL dal = new PayDAL();
             // Only the first matching row is used when a document has several.
-            DataTable wx = dal.GetAliPayInfo(dbName, oldvchcode.ToString(), vchType.ToString());
-            if (wx.Rows.Count == 0)
+            DataTable aliPayInfo = dal.GetAliPayInfo(dbName, oldvchcode.ToString(), vchType.ToString());
+            if (aliPayInfo.Rows.Count == 0)
             {
                 result["msg"] = "该订单未使用支付宝付款，无法使用支付宝退款！";
                 return result;
             }
-            DataRow dr = wx.Rows[0];
+            DataRow dr = aliPayInfo.Rows[0];
             string tradeid = dr["tradeid"].ToString();
             string alitradeid = dr["alitradeid"].ToString();
             // Either id is enough for a gateway query, so the check fails only when both are
