@@ -706,10 +706,10 @@ namespace DLL.Bill
             var ret = new HashObject();
             try
             {
-                var row = billDAL.GetHangData(dbName, draft, worknum, btypeid, ktypeid);
+                var dt = billDAL.GetHangData(dbName, draft, worknum, btypeid, ktypeid);
                 ret["errorcode"] = 0;
                 ret["errormsg"] = "";
-                ret["lists"] = row;
+                ret["lists"] = dt;
                 return ret;
             }
             catch (Exception e)
@@ -728,10 +728,10 @@ namespace DLL.Bill
             var ret = new HashObject();
             try
             {
-                var row = billDAL.GetSubData(dbName, mode, vchcode, ktypeid, date);
+                var dt = billDAL.GetSubData(dbName, mode, vchcode, ktypeid, date);
                 ret["errorcode"] = 0;
                 ret["errormsg"] = "";
-                ret["lists"] = row;
+                ret["lists"] = dt;
                 return ret;
             }
             catch (Exception e)
@@ -750,10 +750,10 @@ namespace DLL.Bill
             var ret = new HashObject();
             try
             {
-                var row = billDAL.GetRetailVch(dbName, number, mode,operatorid,menid);
+                var dt = billDAL.GetRetailVch(dbName, number, mode,operatorid,menid);
                 ret["errorcode"] = 0;
                 ret["errormsg"] = "";
-                ret["lists"] = row;
+                ret["lists"] = dt;
                 return ret;
             }
             catch (Exception e)
@@ -785,12 +785,12 @@ namespace DLL.Bill
                 {
                     param["topmode"] = 0;
                 }
-                var row = billDAL.GetRetailVch(dbName, param);
-                if (row != null && row.Rows.Count > 0 && !string.IsNullOrEmpty(number))
+                var dt = billDAL.GetRetailVch(dbName, param);
+                if (dt != null && dt.Rows.Count > 0 && !string.IsNullOrEmpty(number))
                 {
-                    row = DLL.Utils.Helpers.ToDataTable(row.Select($"number like '%{Regex.Replace(number, @"[\[\]*%]", "[$0]").Replace("'", "''")}%'"));
+                    dt = DLL.Utils.Helpers.ToDataTable(dt.Select($"number like '%{Regex.Replace(number, @"[\[\]*%]", "[$0]").Replace("'", "''")}%'"));
                 }
-                ret["lists"] = row;
+                ret["lists"] = dt;
                 ret["errorcode"] = 0;
                 ret["errormsg"] = "";
                 return ret;
@@ -811,10 +811,10 @@ namespace DLL.Bill
             var ret = new HashObject();
             try
             {
-                var row = billDAL.GetRetailVchDly(dbName, vchcode, operatorid, isDeposit);
+                var dt = billDAL.GetRetailVchDly(dbName, vchcode, operatorid, isDeposit);
                 ret["errorcode"] = 0;
                 ret["errormsg"] = "";
-                ret["lists"] = row;
+                ret["lists"] = dt;
                 // The total is queried separately from the list, so the two can disagree if the
                 // bill changes in between.
                 ret["xjtotal"] = billDAL.GetBillXjTotal(dbName, vchcode);
