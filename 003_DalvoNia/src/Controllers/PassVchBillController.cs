@@ -28,9 +28,9 @@ namespace DalvoNia.Controllers
             {
                 // The parse and the business call share one try block, so any exception from the
                 // business layer is also returned as code 555.
-                IHashObject ccc = ts.Deserialize<IHashObject>(request.BillData);
+                IHashObject billData = ts.Deserialize<IHashObject>(request.BillData);
 
-               return ResultToJson.toJson(PassVchBillBLL.SaveBillData(CurrentDB, ccc), true);
+               return ResultToJson.toJson(PassVchBillBLL.SaveBillData(CurrentDB, billData), true);
             }
             catch (System.Exception ex)
             {
@@ -52,9 +52,9 @@ namespace DalvoNia.Controllers
             //尝试解析以确保request.BillData是一个有效的json
             try
             {
-                IHashObject ccc = ts.Deserialize<IHashObject>(request.BillData);
+                IHashObject billData = ts.Deserialize<IHashObject>(request.BillData);
 
-                return ResultToJson.toJson(PassVchBillBLL.CheckVchDataNew(CurrentDB, ccc), true);
+                return ResultToJson.toJson(PassVchBillBLL.CheckVchDataNew(CurrentDB, billData), true);
             }
             catch (System.Exception)
             {
@@ -76,9 +76,9 @@ namespace DalvoNia.Controllers
             //尝试解析以确保request.BillData是一个有效的json
             try
             {
-                IHashObject ccc = ts.Deserialize<IHashObject>(request.BillData);
+                IHashObject billData = ts.Deserialize<IHashObject>(request.BillData);
                
-                return ResultToJson.toJson(PassVchBillBLL.PassVch(CurrentDB, ccc), true);
+                return ResultToJson.toJson(PassVchBillBLL.PassVch(CurrentDB, billData), true);
             }
             catch (System.Exception)
             {
@@ -100,9 +100,9 @@ namespace DalvoNia.Controllers
             {
                 // Same parse-and-delegate pattern as SaveBill; the whole parsed object is passed
                 // on unchanged.
-                IHashObject ccc = ts.Deserialize<IHashObject>(request.BillData);
+                IHashObject billData = ts.Deserialize<IHashObject>(request.BillData);
 
-                return ResultToJson.toJson(PassVchBillBLL.DeleteSaveDraft(CurrentDB, ccc), true);
+                return ResultToJson.toJson(PassVchBillBLL.DeleteSaveDraft(CurrentDB, billData), true);
             }
             catch (System.Exception)
             {
