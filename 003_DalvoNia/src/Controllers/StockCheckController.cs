@@ -14,23 +14,22 @@ namespace DalvoNia.Controllers
         /// <summary>盘点保存</summary>
         public HttpResponseMessage SaveCheckData(CheckDataRequest request)
         {
-            // The variable name vipcard has nothing to do with member cards; it holds the
-            // stocktaking header.
-            IHashObject vipcard = new HashObject();
-            vipcard["krec"] = request.krec;
-            vipcard["updatetag"] = request.updatetag;
-            vipcard["erec"] =request.erec;
-            vipcard["enddate"] = request.enddate;
+            // The stocktaking header.
+            IHashObject checkHeader = new HashObject();
+            checkHeader["krec"] = request.krec;
+            checkHeader["updatetag"] = request.updatetag;
+            checkHeader["erec"] =request.erec;
+            checkHeader["enddate"] = request.enddate;
             // pdmode is always sent empty and allover always 0, so each save is a partial count
             // that does not close the stocktake.
-            vipcard["pdmode"] ="";
-            vipcard["ktypeid"] = request.ktypeid;
-            vipcard["etypeid"] = request.etypeid;
-            vipcard["operatorid"] = request.operatorid;
-            vipcard["allover"] = 0;
+            checkHeader["pdmode"] ="";
+            checkHeader["ktypeid"] = request.ktypeid;
+            checkHeader["etypeid"] = request.etypeid;
+            checkHeader["operatorid"] = request.operatorid;
+            checkHeader["allover"] = 0;
      
             // false is sent as the last argument on every call from this endpoint.
-            return ResultToJson.toJson(StockCheckDLL.SaveCheckData(CurrentDB, vipcard, request.checkdata, false), true);
+            return ResultToJson.toJson(StockCheckDLL.SaveCheckData(CurrentDB, checkHeader, request.checkdata, false), true);
               
         }
         /// <summary>数据导入POS</summary>
