@@ -57,10 +57,10 @@ namespace DalvoNia.Filters
             {
                 return false;
             }
-            string Defaultroles = ticket.UserData;
-            int index = Defaultroles.IndexOf("&");
-            string guid = Defaultroles.Substring(0, index);//获取随机唯一ID
-            string tokenValue = Defaultroles.Substring(index + 1);//获取值
+            string userData = ticket.UserData;
+            int index = userData.IndexOf("&");
+            string guid = userData.Substring(0, index);//获取随机唯一ID
+            string tokenValue = userData.Substring(index + 1);//获取值
             var u = System.Web.HttpContext.Current.Session[guid];//通过Session获取Token
             if (u == null)
             {
