@@ -227,10 +227,10 @@ namespace DalvoNia.Filters
                         while (sortedParamsIT.MoveNext())
                         {
                             string key = sortedParamsIT.Current.Key;
-                            string value2 = sortedParamsIT.Current.Value;
+                            string paramValue = sortedParamsIT.Current.Value;
                             if (!String.IsNullOrEmpty(key))
                             {
-                                paramStr.Append(key).Append(value2);
+                                paramStr.Append(key).Append(paramValue);
                             }
                         }
                         content = paramStr.ToString();
