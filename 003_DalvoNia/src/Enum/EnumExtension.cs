@@ -52,10 +52,10 @@ namespace DalvoNia.Enum
                         var text = new Dictionary<string, string>();
                         foreach (var f in fis)
                         {
-                            object[] fi = f.GetCustomAttributes(typeof(TextAttribute), false);
-                            if (fi.Length == 1)
+                            object[] attrs = f.GetCustomAttributes(typeof(TextAttribute), false);
+                            if (attrs.Length == 1)
                             {
-                                string name = (fi[0] as TextAttribute).Value;
+                                string name = (attrs[0] as TextAttribute).Value;
                                 text.Add(f.Name, name);
                             }
 
