@@ -412,7 +412,7 @@ namespace DalvoNia.Controllers
                     outPut.Clear();
                     // Remaining balance is the pending total minus the sum paid, e.g. 150.00 -
                     // 120.00 = 30.00; a non-numeric DpendTotal throws and becomes error -10000.
-                    outPut["retailtotal"] = decimal.Parse(request.DpendTotal) - (decimal)money;
+                    outPut["retailtotal"] = decimal.Parse(request.DpendTotal) - money;
                     outPut["errorcode"] = 0;
                     outPut["errormsg"] = "success";
                 }
