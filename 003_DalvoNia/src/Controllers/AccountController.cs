@@ -141,7 +141,7 @@ namespace DalvoNia.Controllers
                 staToken.PosName = loginRequest.PosName;
                 AccountDLL.UpdateToken(staToken.SignToken, loginRequest.SignToken, staToken.Etypeid,staToken.ExpireTime.ToString("yyyy-MM-dd HH:mm:ss"), staToken.DbName,
                     staToken.MenID,staToken.PosName);
-                response["token"] = staToken.SignToken.ToString();
+                response["token"] = staToken.SignToken;
                 // The client receives the same instant as Unix seconds in UTC, e.g. a local expiry
                 // 2000-01-02 08:00 at UTC+8 becomes 946800000.
                 response["expiretime"] = GetTimeStamp(staToken.ExpireTime.ToUniversalTime());
