@@ -79,7 +79,7 @@ namespace DalvoNia.Filters
             {
                 LoggerHelper.Error("接口已超时，请检查时间或重新访问！", null);
                 value = new HashObject();
-                value["errorcode"] = 400;
+                value["errorcode"] = (int)DalvoNia.Enum.StatusCodeEnum.ParameterError;
                 value["errormsg"] = DalvoNia.Enum.StatusCodeEnum.ParameterError.GetEnumText();
                 actionContext.Response = ResultToJson.toJson(value, true);
                 base.OnActionExecuting(actionContext);
@@ -88,7 +88,7 @@ namespace DalvoNia.Filters
             if (version != DLL.Utils.AppUtils.Ver_App)
             {
                 value = new HashObject();
-                value["errorcode"] = 408;
+                value["errorcode"] = (int)DalvoNia.Enum.StatusCodeEnum.VersionError;
                 value["errormsg"] = DalvoNia.Enum.StatusCodeEnum.VersionError.GetEnumText();
                 actionContext.Response = ResultToJson.toJson(value, true);
                 base.OnActionExecuting(actionContext);
@@ -107,7 +107,7 @@ namespace DalvoNia.Filters
                     {
                         LoggerHelper.Error("==================222222==============",null);
                         value = new HashObject();
-                        value["errorcode"] = 400;
+                        value["errorcode"] = (int)DalvoNia.Enum.StatusCodeEnum.ParameterError;
                         value["errormsg"] = DalvoNia.Enum.StatusCodeEnum.ParameterError.GetEnumText();
                         actionContext.Response = ResultToJson.toJson(value, true);
                         base.OnActionExecuting(actionContext);
@@ -125,7 +125,7 @@ namespace DalvoNia.Filters
             {
                 LoggerHelper.Error(string.Format("缺少请求头参数！，signToken：{0},timestamp:{1},nonce:{2},signature:{3},public_test:{4}", signToken, time, nonce, sign,public_test), null);
                 value = new HashObject();
-                value["errorcode"] = 400;
+                value["errorcode"] = (int)DalvoNia.Enum.StatusCodeEnum.ParameterError;
                 value["errormsg"] = DalvoNia.Enum.StatusCodeEnum.ParameterError.GetEnumText();
                 actionContext.Response = ResultToJson.toJson(value, true);
 
@@ -139,7 +139,7 @@ namespace DalvoNia.Filters
                 {
                     LoggerHelper.Error("没有找到Token数据:" + signToken, null);
                     value = new HashObject();
-                    value["errorcode"] = 403;
+                    value["errorcode"] = (int)DalvoNia.Enum.StatusCodeEnum.TokenInvalid;
                     value["errormsg"] = DalvoNia.Enum.StatusCodeEnum.TokenInvalid.GetEnumText();
                     actionContext.Response = ResultToJson.toJson(value, true);
                     base.OnActionExecuting(actionContext);
@@ -238,7 +238,7 @@ namespace DalvoNia.Filters
                         break;
                     default:
                         value = new HashObject();
-                        value["errorcode"] = 405;
+                        value["errorcode"] = (int)DalvoNia.Enum.StatusCodeEnum.HttpMehtodError;
                         value["errormsg"] = DalvoNia.Enum.StatusCodeEnum.HttpMehtodError.GetEnumText();
                         actionContext.Response = ResultToJson.toJson(value, true);
 
@@ -250,7 +250,7 @@ namespace DalvoNia.Filters
                 if (!DalvoNia.Utils.SignExtension.Validate(time, nonce, signtoken, content, public_test, sign))
                 {
                     value = new HashObject();
-                    value["errorcode"] = 406;
+                    value["errorcode"] = (int)DalvoNia.Enum.StatusCodeEnum.HttpRequestError;
                     value["errormsg"] = DalvoNia.Enum.StatusCodeEnum.HttpRequestError.GetEnumText();
                     actionContext.Response = ResultToJson.toJson(value, true);
 
