@@ -38,7 +38,7 @@ namespace DalvoNia.Controllers
             catch (Exception ex)
             {
                 var hash = new HashObject();
-                hash["errorcode"] = 555;
+                hash["errorcode"] = (int)ErrorCode.JSONERROR;
                 hash["errormsg"] = "json parse failed:" + ex.Message;
                 return ResultToJson.toJson(hash, true);
             }
@@ -58,7 +58,7 @@ namespace DalvoNia.Controllers
             catch (Exception ex)
             {
                 var hash = new HashObject();
-                hash["errorcode"] = 555;
+                hash["errorcode"] = (int)ErrorCode.JSONERROR;
                 hash["errormsg"] = "json parse failed:" + ex.Message;
                 return ResultToJson.toJson(hash, true);
             }

@@ -37,7 +37,7 @@ namespace DalvoNia.Controllers
                 IHashObject result = new HashObject();
                 // 555 is this controller's general failure code; clients cannot tell a bad payload
                 // from a server error by the code alone.
-                result["errorcode"] = 555;
+                result["errorcode"] = (int)ErrorCode.JSONERROR;
                 result["errormsg"] = "json parse failed:" + ex.Message;
                 
                 return ResultToJson.toJson(result, true);
@@ -61,7 +61,7 @@ namespace DalvoNia.Controllers
                 // Unlike SaveBill, the exception message is dropped here, so the client gets only
                 // the fixed text.
                 IHashObject result = new HashObject();
-                result["errorcode"] = 555;
+                result["errorcode"] = (int)ErrorCode.JSONERROR;
                 result["errormsg"] = "json parse failed";
 
                 return ResultToJson.toJson(result, true);
@@ -83,7 +83,7 @@ namespace DalvoNia.Controllers
             catch (System.Exception)
             {
                 IHashObject result = new HashObject();
-                result["errorcode"] = 555;
+                result["errorcode"] = (int)ErrorCode.JSONERROR;
                 result["errormsg"] = "json parse failed";
 
                 return ResultToJson.toJson(result, true);
@@ -107,7 +107,7 @@ namespace DalvoNia.Controllers
             catch (System.Exception)
             {
                 IHashObject result = new HashObject();
-                result["errorcode"] = 555;
+                result["errorcode"] = (int)ErrorCode.JSONERROR;
                 result["errormsg"] = "json parse failed";
 
                 return ResultToJson.toJson(result, true);
@@ -167,7 +167,7 @@ namespace DalvoNia.Controllers
             catch (System.Exception ex)
             {
                 IHashObject result = new HashObject();
-                result["errorcode"] = 555;
+                result["errorcode"] = (int)ErrorCode.JSONERROR;
                 result["errormsg"] = "json parse failed:" + ex.Message;
 
                 return ResultToJson.toJson(result, true);
@@ -187,7 +187,7 @@ namespace DalvoNia.Controllers
             catch (System.Exception ex)
             {
                 IHashObject result = new HashObject();
-                result["errorcode"] = 555;
+                result["errorcode"] = (int)ErrorCode.JSONERROR;
                 result["errormsg"] = "json parse failed:" + ex.Message;
                 return ResultToJson.toJson(result, true);
             }

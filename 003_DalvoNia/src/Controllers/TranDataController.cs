@@ -47,7 +47,7 @@ namespace DalvoNia.Controllers
             catch (Exception ex)
             {
                 return ResultToJson.toJson(new HashObject { 
-                ["errorcode"] = 555,
+                ["errorcode"] = (int)DLL.Utils.ErrorCode.JSONERROR,
                 ["errormsg"] = "json parse failed:" + ex.Message
             }, true);
             }
