@@ -163,20 +163,20 @@ namespace DalvoNia.Controllers
             // 任务线程上没有HttpContext.Current，先取当前账套
             string dbname = CurrentDB;
             Task<HttpResponseMessage> task = new Task<HttpResponseMessage>(delegate {
-            HashObject reuslt = new HashObject();
+            HashObject result = new HashObject();
             string msg = "";
             if (VipCardDLL.CheckVipAdaptMen(dbname, menid, carid, out msg))
             {
-                reuslt["errorcode"] = 0;
-                reuslt["successmsg"] = msg;
-                reuslt["errormsg"] = string.Empty;
+                result["errorcode"] = 0;
+                result["successmsg"] = msg;
+                result["errormsg"] = string.Empty;
             }
             else
             {
-                reuslt["errorcode"] = -10000;
-                reuslt["errormsg"] = msg;
+                result["errorcode"] = -10000;
+                result["errormsg"] = msg;
             }
-            return ResultToJson.toJson(reuslt, true);
+            return ResultToJson.toJson(result, true);
         });
             task.Start();
             return task.ContinueWith<HttpResponseMessage>(delegate (Task<HttpResponseMessage> rtnTask) {
