@@ -247,8 +247,7 @@ namespace DalvoNia.Controllers
                     return Helpers.ToErrorJson(result, ErrorCode.时间大于当前时间, "时间格式错误");
                 }
                 result.Add("vchcode", vchcode);
-                var table = BillDLL.GetRetailVchDetail(dbname,result);
-                ((IDictionary<string, object>)result)["lists"] = table;
+                ((IDictionary<string, object>)result)["lists"] = BillDLL.GetRetailVchDetail(dbname,result);
                 return ResultToJson.toJson(result, true);
             });
             task.Start();
